@@ -20,7 +20,7 @@ public class Plugin : BaseUnityPlugin
             GlobalConfig = new ModConfig(Config);
             // Only the Patch class is patched; if anything above throws, no patches are applied
             // and the mod stays inactive.
-            new Harmony().PatchAll(typeof(Patch));
+            new Harmony("AfterimageMod").CreateClassProcessor(typeof(Patch)).Patch();
         }
         catch (Exception e)
         {

@@ -76,7 +76,7 @@ namespace SilksongZoom
             Log = Logger;
             ConfigZoom = Config.Bind("General", "ZoomLevel", 1.0f, "Value between 0.2 and 3. Less value = more view.");
 
-            new Harmony().PatchAll(Assembly.GetExecutingAssembly());
+            new Harmony("SilksongZoom").PatchAll(Assembly.GetExecutingAssembly());
             InitializeConfigGUI();
             Log.LogInfo("Plugin SilksongZoom is loaded!");
         }

@@ -66,12 +66,12 @@ namespace CustomizerT2DOnly
 
         void OnEnable()
         {
-            _harmony = new Harmony();
+            _harmony = new Harmony("com.yourname.customizer.t2donly");
             try
             {
-                _harmony.PatchAll(typeof(H_Material_Setters));
-                _harmony.PatchAll(typeof(H_SpriteRenderer_SetSprite));
-                _harmony.PatchAll(typeof(H_UI_Image_SetSprite));
+                _harmony.CreateClassProcessor(typeof(H_Material_Setters)).Patch();
+                _harmony.CreateClassProcessor(typeof(H_SpriteRenderer_SetSprite)).Patch();
+                _harmony.CreateClassProcessor(typeof(H_UI_Image_SetSprite)).Patch();
             }
             catch (Exception e)
             {
@@ -92,8 +92,8 @@ namespace CustomizerT2DOnly
             if (_adaptiveRoutine != null) StopCoroutine(_adaptiveRoutine);
             // Unsubscribe to avoid leaks/dupes on re-enable
             SpriteAtlasManager.atlasRegistered -= OnAtlasRegisteredHandler;
-            // UnpatchAll on this instance also removes patches from other plugins using Harmony.
-            try { _harmony?.UnpatchAll(); } catch { }
+            // Only this plugin's own patches are removed.
+            try { _harmony?.UnpatchAll(_harmony.Id); } catch { }
         }
 
         void Start()
@@ -415,6 +415,7 @@ namespace CustomizerT2DOnly
             }
 
             [HarmonyPatch(typeof(Material), nameof(Material.SetTexture), new Type[] { typeof(string), typeof(Texture) })]
+            [HarmonyPatch(MethodType.Normal)]
             [HarmonyPostfix]
             static void SetTexture_Postfix(Material __instance, string name, Texture value)
             {
