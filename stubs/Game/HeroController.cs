@@ -12,6 +12,8 @@ public partial class HeroController : MonoBehaviour
 
     public Rigidbody2D Body => GetComponent<Rigidbody2D>();
 
+    public PlayerData playerData => PlayerData.instance;
+
     private void Awake()
     {
         instance = this;

@@ -30,6 +30,7 @@ public static class TestGame
     public static GameObject Start(Action<string> prepare = null)
     {
         Engine.Reset();
+        PlayerData.instance = new PlayerData();
         new Harmony("Mods.Tests").UnpatchAll();
         Root = Path.Combine(Path.GetTempPath(), "mods-tests", Guid.NewGuid().ToString("N"));
         foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "BepInEx"), "*", SearchOption.AllDirectories))
