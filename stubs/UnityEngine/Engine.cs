@@ -51,17 +51,16 @@ namespace UnityEngine
             {
                 Time.Advance(dt);
                 Input.NextFrame();
-                var behaviours = ActiveBehaviours();
-                foreach (var b in behaviours.Where(b => !b.started))
+                foreach (var b in ActiveBehaviours().Where(b => !b.started))
                 {
                     b.started = true;
                     SendMessage(b, "Start");
                 }
-                foreach (var b in ActiveBehaviours()) SendMessage(b, "Update");
+                Send("Update");
                 RunInvokes();
                 RunCoroutines(false);
-                foreach (var b in ActiveBehaviours()) SendMessage(b, "LateUpdate");
-                foreach (var b in ActiveBehaviours()) SendMessage(b, "OnGUI");
+                Send("LateUpdate");
+                Send("OnGUI");
                 GUI.EndFrame();
                 RunCoroutines(true);
             }
@@ -84,6 +83,13 @@ namespace UnityEngine
         {
             for (var end = Time.time + seconds - dt / 2; Time.time < end;)
                 Frame(dt);
+        }
+
+        /// <summary>A message to every started behaviour still active when its turn comes.</summary>
+        private static void Send(string message)
+        {
+            foreach (var b in ActiveBehaviours().Where(b => b.started))
+                if (b.isActiveAndEnabled) SendMessage(b, message);
         }
 
         internal static List<Behaviour> ActiveBehaviours() =>

@@ -1,4 +1,5 @@
 using System;
+using System.Buffers.Binary;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -45,6 +46,19 @@ public static class TestGame
         _log = new StringWriter();
         Console.SetOut(_log);
         return Chainloader.Start(Root, Plugins);
+    }
+
+    /// <summary>The header of a PNG image of that size, which is all the engine stand-in reads, then a tag byte.</summary>
+    public static byte[] Png(int width, int height, byte tag = 0)
+    {
+        var png = new byte[34];
+        new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R' }.CopyTo(png, 0);
+        BinaryPrimitives.WriteInt32BigEndian(png.AsSpan(16), width);
+        BinaryPrimitives.WriteInt32BigEndian(png.AsSpan(20), height);
+        png[24] = 8;
+        png[25] = 6;
+        png[33] = tag;
+        return png;
     }
 
     public static T Plugin<T>() => UnityEngine.Object.FindObjectsOfType<BepInEx.BaseUnityPlugin>().OfType<T>().Single();
