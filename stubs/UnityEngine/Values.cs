@@ -51,6 +51,15 @@ public struct Vector3
     public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
     public static Vector3 one => new Vector3(1f, 1f, 1f);
 
+    public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
+    {
+        Vector3 d = target - current;
+        float distance = (float)Math.Sqrt(d.x * d.x + d.y * d.y + d.z * d.z);
+        if (distance <= maxDistanceDelta || distance == 0f) return target;
+        float k = maxDistanceDelta / distance;
+        return new Vector3(current.x + d.x * k, current.y + d.y * k, current.z + d.z * k);
+    }
+
     public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
     public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
 
