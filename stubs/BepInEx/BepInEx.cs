@@ -175,7 +175,10 @@ namespace BepInEx.Configuration
 
         public abstract object BoxedValue { get; set; }
 
-        internal string GetSerializedValue() => Convert.ToString(BoxedValue, CultureInfo.InvariantCulture);
+        internal string GetSerializedValue() => Serialize(BoxedValue);
+
+        internal static string Serialize(object value) =>
+            value is bool b ? (b ? "true" : "false") : Convert.ToString(value, CultureInfo.InvariantCulture);
 
         internal void SetSerializedValue(string value)
         {
@@ -281,7 +284,7 @@ namespace BepInEx.Configuration
                         foreach (var line in entry.Description.Split('\n'))
                             text.AppendLine("## " + line);
                     text.AppendLine($"# Setting type: {entry.SettingType.Name}");
-                    text.AppendLine($"# Default value: {Convert.ToString(entry.DefaultValue, CultureInfo.InvariantCulture)}");
+                    text.AppendLine($"# Default value: {ConfigEntryBase.Serialize(entry.DefaultValue)}");
                     text.AppendLine($"{entry.Definition.Key} = {entry.GetSerializedValue()}").AppendLine();
                 }
             }

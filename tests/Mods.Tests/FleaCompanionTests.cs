@@ -41,7 +41,7 @@ public class FleaCompanionTests
         Assert.Equal(new Vector3(21.5f, 4f, 0f), flea.transform.position);
 
         var cfg = File.ReadAllText(Path.Combine(TestGame.ConfigPath, "FleaCompanion.cfg"));
-        Assert.Contains("ShowFlea = ", cfg);
+        Assert.Contains("ShowFlea = true", cfg);
         Assert.Contains("FollowDistance = 1.5", cfg);
         Assert.Contains("FollowSpeed = 10", cfg);
     }
