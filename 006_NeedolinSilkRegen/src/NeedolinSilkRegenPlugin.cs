@@ -73,7 +73,7 @@ namespace NeedolinSilkRegen
         {
             try
             {
-                var harmony = new Harmony();
+                var harmony = new Harmony(PLUGIN_GUID);
 
                 // 补丁 1: TakeSilkV2.OnEnter (控制玩家吸纳/回复)
                 MethodInfo takeSilkTarget = AccessTools.Method(AccessTools.TypeByName("HutongGames.PlayMaker.Actions.TakeSilkV2"), "OnEnter", null, null);

@@ -14,6 +14,8 @@ public partial class HeroController : MonoBehaviour
 
     public PlayerData playerData => PlayerData.instance;
 
+    public int damageMode;
+
     private void Awake()
     {
         instance = this;
@@ -27,6 +29,37 @@ public partial class HeroController : MonoBehaviour
     private void OnDestroy()
     {
         if (instance == this) instance = null;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void TakeDamage(GameObject go, GlobalEnums.CollisionSide damageSide, int damageAmount, GlobalEnums.HazardType hazardType, GlobalEnums.DamagePropertyFlags damagePropertyFlags)
+    {
+        if (CanTakeDamage()) playerData.TakeHealth(damageAmount, playerData.healthBlue > 0, false);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public bool CanTakeDamage() => damageMode == 0;
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void SetDamageMode(int invincibilityType)
+    {
+        damageMode = invincibilityType;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void SetDamageModeFSM(int invincibilityType)
+    {
+        damageMode = invincibilityType;
+    }
+
+    public void AddSilk(int amount, bool heroEffect)
+    {
+        playerData.silk = System.Math.Min(playerData.silk + amount, playerData.CurrentSilkMax);
+    }
+
+    public void TakeSilk(int amount)
+    {
+        playerData.silk -= amount;
     }
 }
 

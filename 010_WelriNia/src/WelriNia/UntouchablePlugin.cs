@@ -59,7 +59,7 @@ namespace WelriNia
         {
             try
             {
-                Harmony harmony = new Harmony();
+                Harmony harmony = new Harmony("com.melritor.untouchable");
 
                 var heroType = typeof(HeroController);
                 var playerDataType = typeof(PlayerData);
