@@ -101,21 +101,23 @@ public class NeedolinSilkRegenTests
         Sing(11);
         Assert.Equal(8, data.silk);
         Assert.True(Player.isPlaying);
+        SilkRegenLimit.Value = 6;
+        data.silk = 4;
         Sing(11);
-        Assert.Equal(9, data.silk);
+        Assert.Equal(6, data.silk);
         IgnoreRegenMax.Value = true;
         Sing(11);
-        Assert.Equal(12, data.silk);
+        Assert.Equal(9, data.silk);
 
         SilkRegenExtra.Value = -2;
         IgnoreRegenMax.Value = false;
         Player.Stop();
         Sing(11);
-        Assert.Equal(10, data.silk);
+        Assert.Equal(7, data.silk);
         Assert.False(Player.isPlaying);
         RequireSpiderStrings.Value = true;
         Sing(11);
-        Assert.Equal(10, data.silk);
+        Assert.Equal(7, data.silk);
     }
 
     [Fact]

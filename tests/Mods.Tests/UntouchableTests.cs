@@ -36,6 +36,8 @@ public class UntouchableTests
         Assert.False(hero.CanTakeDamage());
         hero.SetDamageMode(0);
         Assert.Equal(2, hero.damageMode);
+        hero.SetDamageModeFSM(0);
+        Assert.Equal(2, hero.damageMode);
 
         mode.Value = Invincible;
         hero.SetDamageMode(0);
