@@ -5,7 +5,7 @@ namespace PantheonOfPharloom;
 
 public static class AnimationUtil
 {
-    public static IEnumerator TweenHorizontal(GameObject old, GameObject current, bool toRight, float time, float offsetPos, Vector3? center_pos = null)
+    public static IEnumerator TweenHorizontal(GameObject old, GameObject current, bool toRight, float time = 0.2f, float offsetPos = 30f, Vector3? center_pos = null)
     {
         // Defaults to the local origin when the caller gives no center position.
         center_pos ??= Vector3.zero;

@@ -108,6 +108,7 @@ public class BossRushController : MonoBehaviour
         AfterDeathOrCompletion();
         yield return null;
         
+        Fireworks.CreateFirework(HeroController.instance.transform.position, 1f, Color.white);
         PopLogger.Log("created fireworks");
     }
 
@@ -184,7 +185,7 @@ public class BossRushController : MonoBehaviour
     /// Needs at least one encounter and a live Instance. With recordState false the previous
     /// _userState is reused, so it must already have been recorded once.
     /// </summary>
-    public static void SetupNewSequence(List<Encounter> encounters, bool transition, bool recordState = true, Action beforeEncounter = null, Action cleanup = null)
+    public static void SetupNewSequence(List<Encounter> encounters, bool transition = true, bool recordState = true, Action beforeEncounter = null, Action cleanup = null)
     {
         if (encounters.Count == 0)
         {

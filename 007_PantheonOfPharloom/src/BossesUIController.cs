@@ -238,21 +238,17 @@ public class BossesUIController : MonoBehaviour
         switch (mode)
         {
             case ChallengeMode.Normal:
-                BossRushController.SetupNewSequence(new List<Encounter>() { info.Encounters[encounter] },
-                    use_original_attack_damage: true, use_original_shade_soul_charge: true
-                );
+                BossRushController.SetupNewSequence(new List<Encounter>() { info.Encounters[encounter] });
                 break;
             case ChallengeMode.DoubleDamage:    // take double damage
                 BossRushController.SetupNewSequence(
                     new List<Encounter>() { info.Encounters[encounter] },
-                    use_original_attack_damage: true, use_original_shade_soul_charge: true,
-                    enable: Hooks.EnableDoubleDamage, disable: Hooks.DisableDoubleDamage
+                    beforeEncounter: Hooks.EnableDoubleDamage, cleanup: Hooks.DisableDoubleDamage
                 );
                 break;
             case ChallengeMode.Hitless:         // take any damage
                 BossRushController.SetupNewSequence(new List<Encounter>() { info.Encounters[encounter] },
-                    use_original_attack_damage: true, use_original_shade_soul_charge: true,
-                    enable: Hooks.EnableInfiniteDamage, disable: Hooks.DisableInfiniteDamage
+                    beforeEncounter: Hooks.EnableInfiniteDamage, cleanup: Hooks.DisableInfiniteDamage
                 );
                 break;
         }

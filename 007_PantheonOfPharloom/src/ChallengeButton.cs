@@ -1,98 +1,84 @@
-using System.Collections.Generic;
-using TMPro;
+using System;
+using TMProOld;
 using UnityEngine;
-namespace PantheonOfPharloom;
-// a clickable menu button with basic features such as text label and icon
-// additionally it has a "mode" attribute such that it can be clicked repeatedly to cycle between modes
+using UnityEngine.UI;
 
-public partial class ChallengeButton : MonoBehaviour
+namespace PantheonOfPharloom;
+
+/// <summary>
+/// Shows the selected difficulty tier as a label, a colour and a filled icon count, one icon per
+/// tier.
+/// </summary>
+public class ChallengeButton : MonoBehaviour
 {
-    // cycle from normal -> doubled -> hitless -> undamaged -> normal
-    public static ChallengeMode NextDifficulty(ChallengeMode mode)
+    /// <summary>
+    /// Must equal the number of ChallengeMode values; NextDifficulty and PreviousDifficulty wrap
+    /// with it.
+    /// </summary>
+    private static readonly int MODES = 3;
+    private ChallengeMode _mode = ChallengeMode.Normal;
+    public ChallengeMode Mode => _mode;
+
+    SpriteRenderer _icon;
+    TextMeshPro _type;
+    IconCounter _counter;
+
+    void Start()
     {
-        // Undamaged is offered only while it is the current mode and its record is collected, so
-        // from any other mode the cycle never reaches it.
-        var names = new List<ChallengeMode>
-        {
-            ChallengeMode.Normal,
-            ChallengeMode.DoubleDamage,
-            ChallengeMode.Hitless,
-        };
-        if (mode == ChallengeMode.Undamaged && Utils.UndamagedRecordCollected()) names.Add(ChallengeMode.Undamaged);
-        int current_index = names.IndexOf(mode);
-        // IndexOf gives -1 for a mode not in the list, which wraps to index 0, so an unlisted mode
-        // steps to Normal.
-        return names[(current_index + 1) % names.Count];
+        _icon = transform.Find("Main Quest/Group/Icon").gameObject.GetComponent<SpriteRenderer>();
+        _type = transform.Find("Main Quest/Group/Text Type").gameObject.GetComponent<TextMeshPro>();
+        _counter = transform.Find("Main Quest/Group/Amount Icons").gameObject.GetComponent<IconCounter>();
+        _counter.gameObject.SetActive(true);
+
+        // SetMode runs before SetMaxComplete, so the counter gets its current value before its
+        // maximum, and UpdateStates applies both.
+        SetMode(ChallengeMode.Normal);
+        _counter.SetMaxComplete(3);
+        _counter.SetCurrent(1);
+        _counter.UpdateStates();
     }
-    public static ChallengeMode PreviousDifficulty(ChallengeMode mode)
-    {
-        var names = new List<ChallengeMode>
-        {
-            ChallengeMode.Normal,
-            ChallengeMode.DoubleDamage,
-            ChallengeMode.Hitless,
-        };
-        if (mode == ChallengeMode.Undamaged && Utils.UndamagedRecordCollected()) names.Add(ChallengeMode.Undamaged);
-        int current_index = names.IndexOf(mode);
-        // C# % keeps the sign of the dividend, so adding Count and taking % again keeps the index
-        // in range; from Normal with three modes, (-1 % 3 + 3) % 3 = 2, giving Hitless.
-        return names[((current_index - 1) % names.Count + names.Count) % names.Count];
-    }
-    // attach this with AddComponent<ChallengeButton>()
-    private void Awake()
-    {
-        // Every button starts at Normal; the shown mode is set later through SetMode.
-        mode = ChallengeMode.Normal;
-        TMP_Text text = transform.Find("Challenge Text").GetComponent<TMPro.TextMeshPro>();
-        if (text == null)
-        {
-            PopLogger.Log("couldnt find text object");
-        }
-        else
-        {
-            TMP_Text colored_text = text.GetComponent<TMPro.TextMeshPro>();
-            if (colored_text == null)
-            {
-                PopLogger.Log("couldnt find colored text object");
-            }
-            else
-            {
-                // Rich text is needed for the <color=...> tags that SetMode writes into the label.
-                colored_text.richText = true;
-            }
-        }
-    }
+
     public void SetMode(ChallengeMode mode)
     {
-        var text = gameObject.transform.Find("Challenge Text").gameObject.GetComponent<TMPro.TextMeshPro>();
-        var icon = transform.Find("Challenge Menu Icon").GetComponent<SpriteRenderer>();
-        // The lookup tables are rebuilt on every call, so each mode must have an entry in all
-        // three tables or the indexer below throws.
-        mode_to_text = new Dictionary<ChallengeMode, string>
+        _mode = mode;
+        switch (mode)
         {
-            { ChallengeMode.Normal, $"<color={RED_TEXT}>Normal</color>" },
-            { ChallengeMode.DoubleDamage, $"<color={YELLOW_TEXT}>Strong</color>" },
-            { ChallengeMode.Hitless, $"<color={PURPLE_TEXT}>Immaculate</color>" },
-            { ChallengeMode.Undamaged, $"<color={BLACK_TEXT}>Undamaged</color>" },
-        };
-        mode_to_color = new Dictionary<ChallengeMode, Color>
-        {
-            { ChallengeMode.Normal, new Color(1f, 0.2f, 0.2f) },
-            { ChallengeMode.DoubleDamage, new Color(1f, 0.61f, 0.22f) },
-            { ChallengeMode.Hitless, new Color(0.91f, 0.51f, 0.91f) },
-            { ChallengeMode.Undamaged, new Color(1f, 1f, 1f) },
-        };
-        mode_to_icon = new Dictionary<ChallengeMode, Texture2D>
-        {
-            { ChallengeMode.Normal, ResourceLoader.LoadedTextures["red_challenge"] },
-            { ChallengeMode.DoubleDamage, ResourceLoader.LoadedTextures["gold_challenge"] },
-            { ChallengeMode.Hitless, ResourceLoader.LoadedTextures["purple_challenge"] },
-            { ChallengeMode.Undamaged, ResourceLoader.LoadedTextures["black_challenge"] },
-        };
+            case ChallengeMode.Normal:
+                _type.color = Colors.Bronze;
+                _type.text = "ATTUNED";
+                _counter.SetCurrent(1);
+                _counter.SetColor(Colors.Bronze);
+                break;
+            case ChallengeMode.DoubleDamage:
+                _type.color = Colors.Silver;
+                _type.text = "ASCENDED";
+                _counter.SetCurrent(2);
+                _counter.SetColor(Colors.Silver);
+                break;
+            case ChallengeMode.Hitless:
+                _type.color = Colors.Gold;
+                _type.text = "RADIANT";
+                _counter.SetCurrent(3);
+                _counter.SetColor(Colors.Gold);
+                break;
+        }
+    }
 
-        // Only the label and icon change here; mode_to_color is filled but not read in this
-        // method.
-        text.SetText(mode_to_text[mode]);
-        icon.sprite = ResourceLoader.Get2DSprite(mode_to_icon[mode]);
+    /// <summary>
+    /// Wraps forward, so the last tier goes back to the first, e.g. with 3 modes value 2 becomes
+    /// (2+1)%3 = 0.
+    /// </summary>
+    public static ChallengeMode NextDifficulty(ChallengeMode mode)
+    {
+        return (ChallengeMode)(((int)mode + 1) % MODES);
+    }
+
+    /// <summary>
+    /// Adding MODES keeps the left operand non-negative, because C# % keeps the sign: value 0 gives
+    /// (0-1+3)%3 = 2, not -1.
+    /// </summary>
+    public static ChallengeMode PreviousDifficulty(ChallengeMode mode)
+    {
+        return (ChallengeMode)(((int)mode - 1 + MODES) % MODES);
     }
 }

@@ -9,6 +9,7 @@ namespace PantheonOfPharloom;
 /// </summary>
 public struct Encounter
 {
+    public Encounter() { }
     public string Name { get; init; }
     public GameManager.SceneLoadInfo SceneInfo { get; init; }
     public Action BeforeEnter { get; init; }

@@ -12,7 +12,7 @@ public static class EncounterCompletionRegistry
         { "Phantom", typeof(PhantomDeadNotification) },
         { "Last Judge", typeof(LastJudgeDeadNotification) },
         { "Cogwork Dancers", typeof(CogworkDancersDeadNotification) },
-        { "Single Conchfly", typeof(SingleConchflyDeadNotification) },
+        { "Single Conchfly", typeof(ConchflyDeadNotification) },
         { "Double Conchfly", typeof(ConchflyDeadNotification) },
         { "Unravelled", typeof(UnravelledDeadNotification) },
         { "First Sinner", typeof(FirstSinnerDeadNotification) },

@@ -10,7 +10,7 @@ public static class FadeSceneInHook
 
     public static void Init()
     {
-        _hook = new Harmony();
+        _hook = new Harmony("soltetro.pop.FadeSceneIn");
         _hook.Patch(typeof(GameManager).GetMethod("FadeSceneIn", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic),
             prefix: typeof(FadeSceneInHook).GetMethod("FadeSceneInDetour", BindingFlags.Static | BindingFlags.NonPublic));
     }
@@ -53,7 +53,7 @@ public static class FadeSceneInHook
     {
         if (_hook != null)
         {
-            _hook.UnpatchAll();
+            _hook.UnpatchAll(_hook.Id);
             _hook = null;
         }
     }

@@ -93,9 +93,9 @@ namespace PantheonOfPharloom
             /// Returning a value from a Harmony postfix replaces the method's result. When Prefix
             /// left __result null, the original's result passes through unchanged.
             /// </summary>
-            private static List<EnemyJournalRecord> Postfix(JournalItemManager __instance, List<EnemyJournalRecord> result)
+            private static List<EnemyJournalRecord> Postfix(List<EnemyJournalRecord> __result, JournalItemManager __instance)
             {
-                return __result ?? result;
+                return Patch_GetItems.__result ?? __result;
             }
         }
 
@@ -119,9 +119,9 @@ namespace PantheonOfPharloom
                 return true; // run original for other inventories
             }
 
-            private static List<CollectableItem> Postfix(InventoryItemCollectableManager __instance, List<CollectableItem> result)
+            private static List<CollectableItem> Postfix(List<CollectableItem> __result, InventoryItemCollectableManager __instance)
             {
-                return __result ?? result;
+                return PatchInventory_GetItems.__result ?? __result;
             }
         }
 
@@ -155,7 +155,7 @@ namespace PantheonOfPharloom
         [HarmonyPatch(typeof(GameManager), nameof(GameManager.ReadyForRespawn), new Type[] { typeof(bool) })]
         internal static class Patch_ReadyForRespawn
         {
-            private static void Postfix(GameManager self, bool isFirstLevelForPlayer)
+            private static void Postfix(GameManager __instance, bool isFirstLevelForPlayer)
             {
                 if (isFirstLevelForPlayer)
                 {
@@ -175,7 +175,7 @@ namespace PantheonOfPharloom
         {
             // Every save is skipped. The callback is still told the save succeeded, so callers
             // waiting on it don't stall.
-            private static bool Prefix(GameManager self, int saveSlot, Action<bool> ogCallback, bool withAutoSave, AutoSaveName autoSaveName)
+            private static bool Prefix(GameManager __instance, int saveSlot, Action<bool> ogCallback, bool withAutoSave, AutoSaveName autoSaveName)
             {
                 if (ogCallback != null)
                     ogCallback(true);
@@ -195,12 +195,12 @@ namespace PantheonOfPharloom
                 return key != "Hacky";
             }
 
-            public static string Postfix(string key, string sheetTitle, string result)
+            public static string Postfix(string __result, string key, string sheetTitle)
             {
                 if (key == "Hacky")
                     return sheetTitle;
 
-                return result;
+                return __result;
             }
         }
 
@@ -215,9 +215,9 @@ namespace PantheonOfPharloom
 
             // "Hacky" always reports as present, so callers that check Has before calling Get take
             // the raw-string path.
-            public static bool Postfix(string key, string sheetTitle, bool result)
+            public static bool Postfix(bool __result, string key, string sheetTitle)
             {
-                return key == "Hacky" || result;
+                return key == "Hacky" || __result;
             }
         }
 
@@ -226,7 +226,7 @@ namespace PantheonOfPharloom
         {
             PopLogger.Logger = Logger;
 
-            Harmony harmony = new Harmony();
+            Harmony harmony = new Harmony("soltetro.pop");
             harmony.PatchAll(typeof(PantheonOfPharloom).Assembly);
             Hooks.Initialize();
             

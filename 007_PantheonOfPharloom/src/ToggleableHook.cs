@@ -44,7 +44,7 @@ public class ToggleableHook : IDisposable
             return;
         }
 
-        _hook = new Harmony();
+        _hook = new Harmony($"soltetro.pop.{_target.Name}.{_prefix.Name}");
         _hook.Patch(_target, _prefix, _postfix);
         _enabled = true;
     }
@@ -56,7 +56,7 @@ public class ToggleableHook : IDisposable
             return;
         }
 
-        _hook.UnpatchAll();
+        _hook.UnpatchAll(_hook.Id);
         _hook    = null;
         _enabled = false;
     }

@@ -1,5 +1,8 @@
 // Stand-in for the game's hero (the player character) and its state flags.
+using System;
+using System.Collections;
 using System.Runtime.CompilerServices;
+using GlobalEnums;
 using UnityEngine;
 
 public partial class HeroController : MonoBehaviour
@@ -27,6 +30,44 @@ public partial class HeroController : MonoBehaviour
     private void OnDestroy()
     {
         if (instance == this) instance = null;
+    }
+
+    public event Action OnDeath;
+
+    public bool acceptingInput = true;
+
+    public Rigidbody2D rb2d => GetComponent<Rigidbody2D>();
+
+    /// <summary>A hit on the hero: health is taken, and the hero dies when none is left.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void TakeDamage(GameObject go, CollisionSide damageSide, int damageAmount, HazardType hazardType, DamagePropertyFlags damagePropertyFlags = DamagePropertyFlags.None)
+    {
+        playerData.TakeHealth(damageAmount, playerData.healthBlue > 0, false);
+        if (playerData.health <= 0)
+            OnDeath?.Invoke();
+    }
+
+    /// <summary>Throws one of the tool's uses, when it has any left.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void ThrowTool(ToolItem tool)
+    {
+        var data = playerData.Tools.GetData(tool.name);
+        if (data.AmountLeft <= 0) return;
+        data.AmountLeft--;
+        playerData.Tools.SetData(tool.name, data);
+    }
+
+    /// <summary>The cocoon the hero left where it died is broken: nothing lies there any more.</summary>
+    public void CocoonBroken() => playerData.HeroCorpseScene = "";
+
+    /// <summary>There is no terrain here, so the point itself is the ground.</summary>
+    public Vector2 FindGroundPoint(Vector2 startPoint) => startPoint;
+
+    /// <summary>Puts the hero back at the spawn point.</summary>
+    public IEnumerator Respawn(Transform spawnPoint)
+    {
+        transform.position = spawnPoint.position;
+        yield break;
     }
 }
 

@@ -203,6 +203,10 @@ namespace HutongGames.PlayMaker
         public FsmString GetFsmString(string name) => StringVariables.FirstOrDefault(v => v.Name == name);
 
         public FsmGameObject GetFsmGameObject(string name) => GameObjectVariables.FirstOrDefault(v => v.Name == name);
+
+        public FsmEnum[] EnumVariables { get; set; } = [];
+
+        public FsmEnum FindFsmEnum(string name) => EnumVariables.FirstOrDefault(v => v.Name == name);
     }
 }
 
@@ -235,10 +239,70 @@ public class PlayMakerFSM : MonoBehaviour
     public void SetState(string stateName) => Fsm.SetState(stateName);
 
     public void SendEvent(string eventName) => Fsm.Event(eventName);
+
+    /// <summary>The active state's running actions are updated every frame.</summary>
+    private void Update()
+    {
+        var state = Fsm.ActiveState;
+        foreach (var action in state?.Actions.ToList() ?? [])
+            if (Fsm.ActiveState == state && action.Enabled && !action.Finished)
+                action.OnUpdate();
+    }
 }
 
 public static class FSMUtility
 {
     public static PlayMakerFSM LocateMyFSM(GameObject go, string fsmName) =>
         go ? go.GetComponents<PlayMakerFSM>().FirstOrDefault(f => f.FsmName == fsmName) : null;
+}
+
+public static class PlayMakerExtensions
+{
+    public static PlayMakerFSM LocateMyFSM(this GameObject go, string fsmName) => FSMUtility.LocateMyFSM(go, fsmName);
+}
+
+namespace HutongGames.PlayMaker.Actions
+{
+    /// <summary>Finishes once its time has passed.</summary>
+    public class Wait : FsmStateAction
+    {
+        public FsmFloat time = 1f;
+        private float _startTime;
+
+        public override void OnEnter()
+        {
+            _startTime = Time.time;
+            if (time.Value <= 0) Finish();
+        }
+
+        public override void OnUpdate()
+        {
+            if (Time.time - _startTime >= time.Value) Finish();
+        }
+    }
+
+    /// <summary>Runs a sub state machine from its first state on the same owner.</summary>
+    public class RunFSM : FsmStateAction
+    {
+        public Fsm runFsm = new();
+
+        public override void OnEnter()
+        {
+            runFsm.Owner = Fsm.Owner;
+            if (runFsm.States.Length > 0) runFsm.SetState(runFsm.States[0].Name);
+            Finish();
+        }
+    }
+
+    public class BeginSceneTransition : FsmStateAction
+    {
+        public FsmString sceneName;
+        public FsmString entryGateName;
+
+        public override void OnEnter()
+        {
+            GameManager.instance.BeginSceneTransition(new GameManager.SceneLoadInfo { SceneName = sceneName.Value, EntryGateName = entryGateName.Value });
+            Finish();
+        }
+    }
 }

@@ -521,6 +521,11 @@ namespace UnityEngine
 
         public static void LogException(Exception exception) => LogError(exception);
     }
+
+    /// <summary>The engine's log handler type; the plug-ins only declare fields of it.</summary>
+    public class Logger
+    {
+    }
 }
 
 namespace UnityEngine.SceneManagement

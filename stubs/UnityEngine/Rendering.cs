@@ -2,6 +2,7 @@
 // cameras and 2D bodies. Nothing is drawn: textures keep the size read from their PNG header.
 using System;
 using System.Buffers.Binary;
+using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 
@@ -83,6 +84,42 @@ namespace UnityEngine
         public void Apply()
         {
         }
+
+        /// <summary>Copies the pixels of the active render texture, as far as both reach.</summary>
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+            var from = RenderTexture.active.pixels;
+            Array.Copy(from, _pixels, Math.Min(from.Length, _pixels.Length));
+        }
+    }
+
+    public enum RenderTextureFormat
+    {
+        ARGB32,
+        ARGBFloat
+    }
+
+    public enum RenderTextureReadWrite
+    {
+        Default,
+        Linear
+    }
+
+    public class RenderTexture : Texture
+    {
+        internal Color[] pixels = [];
+
+        public static RenderTexture active { get; set; }
+
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite) =>
+            new() { width = width, height = height };
+
+        public static void ReleaseTemporary(RenderTexture temp) => Object.Destroy(temp);
+    }
+
+    public static class Graphics
+    {
+        public static void Blit(Texture source, RenderTexture dest) => dest.pixels = (source as Texture2D)?.GetPixels() ?? [];
     }
 
     public static class ImageConversion
@@ -117,6 +154,19 @@ namespace UnityEngine
         Tight
     }
 
+    public struct SecondarySpriteTexture
+    {
+        public string name;
+        public Texture2D texture;
+    }
+
+    public enum SpriteDrawMode
+    {
+        Simple,
+        Sliced,
+        Tiled
+    }
+
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
@@ -133,6 +183,10 @@ namespace UnityEngine
         {
             return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture?.name ?? "" };
         }
+
+        public static Sprite CreateSprite(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType,
+            Vector4 border, bool generateFallbackPhysicsShape, SecondarySpriteTexture[] secondaryTexture) =>
+            Create(texture, rect, pivot, pixelsPerUnit);
     }
 
     public class Renderer : Component
@@ -168,6 +222,8 @@ namespace UnityEngine
         public bool flipX { get; set; }
 
         public Vector2 size { get; set; }
+
+        public SpriteDrawMode drawMode { get; set; }
 
         public Bounds bounds => new(transform.position, _sprite ? _sprite.bounds.size : Vector3.zero);
     }
@@ -216,6 +272,12 @@ namespace UnityEngine
         {
             if (name == "_MainTex") _mainTexture = value;
         }
+
+        private readonly Dictionary<string, object> _properties = new();
+
+        public void SetFloat(string name, float value) => _properties[name] = value;
+
+        public void SetColor(string name, Color value) => _properties[name] = value;
     }
 
     public class Camera : Behaviour
@@ -223,6 +285,13 @@ namespace UnityEngine
         public float fieldOfView { get; set; } = 60f;
 
         public float orthographicSize { get; set; } = 5f;
+    }
+
+    public static class LayerMask
+    {
+        private static readonly string[] Builtin = ["Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI"];
+
+        public static int NameToLayer(string layerName) => Array.IndexOf(Builtin, layerName);
     }
 
     public class Rigidbody2D : Component

@@ -397,9 +397,29 @@ public static class Mathf
 public enum KeyCode
 {
     None = 0,
+    Return = 13,
+    Escape = 27,
+    C = 99,
+    Z = 122,
+    UpArrow = 273,
+    DownArrow = 274,
+    RightArrow = 275,
+    LeftArrow = 276,
     F8 = 289,
     F9 = 290,
     F10 = 291,
     JoystickButton8 = 338,
     JoystickButton9 = 339
+}
+
+/// <summary>A straight line from (timeStart, valueStart) to (timeEnd, valueEnd).</summary>
+public class AnimationCurve
+{
+    private float _timeStart, _valueStart, _timeEnd, _valueEnd;
+
+    public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
+        new() { _timeStart = timeStart, _valueStart = valueStart, _timeEnd = timeEnd, _valueEnd = valueEnd };
+
+    public float Evaluate(float time) =>
+        _valueStart + (_valueEnd - _valueStart) * Mathf.Clamp01((time - _timeStart) / (_timeEnd - _timeStart));
 }

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace PantheonOfPharloom;
+
+/// <summary>
+/// An inventory selectable that carries its own name, description and cursor colour.
+/// </summary>
+public class InventorySeletableWithName : InventoryItemSelectableDirectional
+{
+    public string displayName;
+    public string description;
+    public Color cursorGlow;
+
+    public virtual string DisplayName => displayName;
+}
