@@ -50,8 +50,7 @@ public class InventoryItemManager : MonoBehaviour
         SetDisplay(selectable);
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    public void SetDisplay(InventoryItemSelectable selectable)
+    public virtual void SetDisplay(InventoryItemSelectable selectable)
     {
     }
 

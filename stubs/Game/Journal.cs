@@ -25,6 +25,11 @@ public class JournalItemManager : InventoryItemManager
 {
     [MethodImpl(MethodImplOptions.NoInlining)]
     public List<EnemyJournalRecord> GetItems() => EnemyJournalManager.GetAllEnemies().FindAll(x => x.IsVisible);
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public override void SetDisplay(InventoryItemSelectable selectable)
+    {
+    }
 }
 
 public class JournalEntryItem : InventoryItemSelectableDirectional
