@@ -45,7 +45,7 @@ public class ToggleableHook : IDisposable
         }
 
         _hook = new Harmony($"soltetro.pop.{_target.Name}.{_prefix.Name}");
-        _hook.Patch(_target, _prefix, _postfix);
+        _hook.Patch(_target, _prefix, _postfix is null ? null : new HarmonyMethod(_postfix));
         _enabled = true;
     }
 
