@@ -1,28 +1,22 @@
 // Stand-in for the Unity engine's particle systems: the modules keep what is set on them, and a
 // played system is alive for its duration plus the longest particle lifetime.
-
 namespace UnityEngine
 {
     public enum ParticleSystemRenderMode
     {
-        Billboard,
-        Stretch,
-        Mesh
+        Billboard
     }
 
     public enum ParticleSystemRenderSpace
     {
         View,
-        World,
-        Local
+        World
     }
 
     public enum ParticleSystemSortMode
     {
         None,
-        Distance,
-        OldestInFront,
-        YoungestInFront
+        OldestInFront
     }
 
     public enum ParticleSystemSimulationSpace
@@ -33,9 +27,7 @@ namespace UnityEngine
 
     public enum ParticleSystemShapeType
     {
-        Sphere,
-        Circle,
-        Box
+        Sphere
     }
 
     public class ParticleSystemRenderer : Renderer

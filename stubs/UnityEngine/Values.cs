@@ -412,14 +412,8 @@ public enum KeyCode
     JoystickButton9 = 339
 }
 
-/// <summary>A straight line from (timeStart, valueStart) to (timeEnd, valueEnd).</summary>
+/// <summary>Nothing is animated here, so a curve keeps no keys.</summary>
 public class AnimationCurve
 {
-    private float _timeStart, _valueStart, _timeEnd, _valueEnd;
-
-    public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
-        new() { _timeStart = timeStart, _valueStart = valueStart, _timeEnd = timeEnd, _valueEnd = valueEnd };
-
-    public float Evaluate(float time) =>
-        _valueStart + (_valueEnd - _valueStart) * Mathf.Clamp01((time - _timeStart) / (_timeEnd - _timeStart));
+    public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) => new();
 }
