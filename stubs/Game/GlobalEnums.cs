@@ -1,6 +1,25 @@
-// Stand-in for the game's GlobalEnums: the kinds of hit the hero's TakeDamage is given.
+// Stand-in for the game's GlobalEnums namespace: the enum values the plug-ins name.
 namespace GlobalEnums
 {
+    public enum HeroActionButton
+    {
+        JUMP,
+        DASH,
+        LEFT_MOUSE_BUTTON,
+        RIGHT_MOUSE_BUTTON
+    }
+
+    public enum AutoSaveName
+    {
+        NONE
+    }
+
+    public enum AttackTypes
+    {
+        Nail,
+        Generic
+    }
+
     public enum CollisionSide
     {
         top,

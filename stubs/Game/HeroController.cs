@@ -1,5 +1,8 @@
 // Stand-in for the game's hero (the player character) and its state flags.
+using System;
+using System.Collections;
 using System.Runtime.CompilerServices;
+using GlobalEnums;
 using UnityEngine;
 
 public partial class HeroController : MonoBehaviour
@@ -31,10 +34,20 @@ public partial class HeroController : MonoBehaviour
         if (instance == this) instance = null;
     }
 
+    public event Action OnDeath;
+
+    public bool acceptingInput = true;
+
+    public Rigidbody2D rb2d => GetComponent<Rigidbody2D>();
+
+    /// <summary>A hit on the hero: health is taken when it can take damage, and the hero dies when none is left.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void TakeDamage(GameObject go, GlobalEnums.CollisionSide damageSide, int damageAmount, GlobalEnums.HazardType hazardType, GlobalEnums.DamagePropertyFlags damagePropertyFlags)
+    public void TakeDamage(GameObject go, CollisionSide damageSide, int damageAmount, HazardType hazardType, DamagePropertyFlags damagePropertyFlags = DamagePropertyFlags.None)
     {
-        if (CanTakeDamage()) playerData.TakeHealth(damageAmount, playerData.healthBlue > 0, false);
+        if (!CanTakeDamage()) return;
+        playerData.TakeHealth(damageAmount, playerData.healthBlue > 0, false);
+        if (playerData.health <= 0)
+            OnDeath?.Invoke();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -54,12 +67,35 @@ public partial class HeroController : MonoBehaviour
 
     public void AddSilk(int amount, bool heroEffect)
     {
-        playerData.silk = System.Math.Min(playerData.silk + amount, playerData.CurrentSilkMax);
+        playerData.silk = Math.Min(playerData.silk + amount, playerData.CurrentSilkMax);
     }
 
     public void TakeSilk(int amount)
     {
         playerData.silk -= amount;
+    }
+
+    /// <summary>Throws one of the tool's uses, when it has any left.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void ThrowTool(ToolItem tool)
+    {
+        var data = playerData.Tools.GetData(tool.name);
+        if (data.AmountLeft <= 0) return;
+        data.AmountLeft--;
+        playerData.Tools.SetData(tool.name, data);
+    }
+
+    /// <summary>The cocoon the hero left where it died is broken: nothing lies there any more.</summary>
+    public void CocoonBroken() => playerData.HeroCorpseScene = "";
+
+    /// <summary>There is no terrain here, so the point itself is the ground.</summary>
+    public Vector2 FindGroundPoint(Vector2 startPoint) => startPoint;
+
+    /// <summary>Puts the hero back at the spawn point.</summary>
+    public IEnumerator Respawn(Transform spawnPoint)
+    {
+        transform.position = spawnPoint.position;
+        yield break;
     }
 }
 

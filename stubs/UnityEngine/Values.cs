@@ -406,9 +406,23 @@ public static class Mathf
 public enum KeyCode
 {
     None = 0,
+    Return = 13,
+    Escape = 27,
+    C = 99,
+    Z = 122,
+    UpArrow = 273,
+    DownArrow = 274,
+    RightArrow = 275,
+    LeftArrow = 276,
     F8 = 289,
     F9 = 290,
     F10 = 291,
     JoystickButton8 = 338,
     JoystickButton9 = 339
+}
+
+/// <summary>Nothing is animated here, so a curve keeps no keys.</summary>
+public class AnimationCurve
+{
+    public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) => new();
 }

@@ -17,7 +17,7 @@ public class NeedolinSilkRegenTests
         GlobalSettings.Gameplay.MusicianCharmTool.IsEquipped = false;
         AudioClip.Create("hornet_bind_ready");
         var data = new GameObject("Hero").AddComponent<HeroController>().playerData;
-        (data.silk, data.CurrentSilkMax) = (5, 9);
+        (data.silk, data.silkMax) = (5, 9);
         return data;
     }
 
@@ -61,7 +61,7 @@ public class NeedolinSilkRegenTests
         needolin.SetState("Next Chunk? 2");
         Assert.Equal(9, data.silk);
         SilkRegenLimit.Value = 6;
-        (data.silk, data.CurrentSilkMax) = (5, 20);
+        (data.silk, data.silkMax) = (5, 20);
         needolin.SetState("Next Chunk?");
         Assert.Equal(6, data.silk);
         data.silk = 7;
