@@ -39,9 +39,9 @@ namespace Silksong
                 true, // Default value
                 "Whether or not to enable the mod feature"); // Description
 
-            var harmony = new Harmony();
+            var harmony = new Harmony("silksong.mod.RebirthAnywhere");
             Log.LogInfo($"Mod is {(IsModFeatureEnabled.Value ? "enabled" : "disabled")}, press F9 to toggle");
-            harmony.PatchAll(typeof(RebirthAnywhere));
+            harmony.CreateClassProcessor(typeof(RebirthAnywhere)).Patch();
             // The prefix and postfix are looked up by name as private static methods, so renaming
             // either one or changing its access makes GetMethod return null for that hook.
             Hook.Patch(typeof(HeroController).GetMethod(nameof(HeroController.Respawn), RebirthAnywhere.BindingFlags),

@@ -240,6 +240,8 @@ namespace UnityEngine
             get => linearVelocity.y;
             set => linearVelocity = new Vector2(linearVelocity.x, value);
         }
+
+        public float gravityScale { get; set; } = 1f;
     }
 }
 
