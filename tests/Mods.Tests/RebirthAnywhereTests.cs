@@ -173,6 +173,8 @@ public class RebirthAnywhereTests
         Assert.Equal(("Bench_Room", "Bench"), Die());
 
         Press(KeyCode.F9);
+        Assert.True(Enabled);
+        Assert.Equal(("Bench_Room", "Bench"), Die());
         Enter("Keys_C", "left1", new Vector3(0f, 1f), new Vector3(10f, 1f));
         Press(KeyCode.F10);
         Engine.Run(1.5f);
@@ -200,22 +202,18 @@ public class RebirthAnywhereTests
             Assert.Equal(["Toggle\nRebirth", "Gen\nRespawn\nMarker", "Rebirth"], window.Buttons.Select(b => b.Text));
 
             Enter("Menu_A", "left1", new Vector3(0f, 1f), new Vector3(10f, 1f));
-            window.Press("Toggle\nRebirth");
-            Assert.False(Enabled);
-            window.Press("Toggle\nRebirth");
-            Assert.True(Enabled);
-            Assert.Equal(("Bench_Room", "Bench"), Die());
-
             _hero.transform.position = new Vector3(30f, 2f);
             window.Press("Gen\nRespawn\nMarker");
-            var mark = Assert.Single(Marked("Bench_Room"));
-            Assert.Equal(("Bench_Room", mark), Die());
+            var mark = Assert.Single(Marked("Menu_A"), n => n != "Menu_A|left1");
+            Assert.Equal(("Menu_A", mark), Die());
             AssertAt(new Vector3(30f, 2f), _hero.transform.position);
 
             window.Press("Rebirth");
             Engine.Run(1.5f);
             Assert.Equal(0, PlayerData.instance.health);
             AssertAt(BenchAt, _hero.transform.position);
+            window.Press("Toggle\nRebirth");
+            Assert.False(Enabled);
         }
         finally
         {
