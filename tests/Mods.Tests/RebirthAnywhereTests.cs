@@ -19,9 +19,9 @@ public class RebirthAnywhereTests
     /// <summary>A new game with a hero on the ground, the game manager, the HUD out and a bench in scene
     /// "Bench_Room". The plug-in's records are static and outlive a new game, so each test enters rooms
     /// of its own.</summary>
-    private void Start(Action<string> prepare = null)
+    private void Start()
     {
-        TestGame.Start(prepare);
+        TestGame.Start();
         _gm = Keep(new GameObject("GameManager")).AddComponent<GameManager>();
         var cameras = Keep(new GameObject("GameCameras"));
         _hud = new GameObject("HudCanvas");
