@@ -11,6 +11,8 @@ public class GameManager : MonoBehaviour
 {
     public static GameManager instance { get; private set; }
 
+    public static GameManager UnsafeInstance => instance;
+
     public PlayerData playerData => PlayerData.instance;
 
     private void Awake()
@@ -44,7 +46,11 @@ public class GameManager : MonoBehaviour
 
     public CameraController cameraCtrl;
 
-    public string sceneName = "";
+    public GameState GameState { get; set; } = GameState.PLAYING;
+
+    public string sceneName => SceneManager.GetActiveScene().name;
+
+    public SceneLoad LastSceneLoad { get; private set; }
 
     public bool isPaused;
 
@@ -80,6 +86,30 @@ public class GameManager : MonoBehaviour
         marker = temp ? playerData.tempRespawnMarker : playerData.respawnMarkerName;
     }
 
+    /// <summary>Makes the current map zone the respawn's; no map zones here.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void SetCurrentMapZoneAsRespawn()
+    {
+    }
+
+    /// <summary>After a death: the hero comes back at the respawn marker (a temporary one is used once),
+    /// entering the respawn scene by it.</summary>
+    public IEnumerator RespawnPlayer()
+    {
+        GetRespawnInfo(out var scene, out var marker);
+        playerData.tempRespawnScene = playerData.tempRespawnMarker = null;
+        LastSceneLoad = new SceneLoad(new SceneLoadInfo { SceneName = scene, EntryGateName = marker });
+        if (scene != sceneName)
+        {
+            SceneManager.LoadScene(scene);
+            yield return null;
+        }
+        var hero = HeroController.instance;
+        yield return hero.Respawn(GameObject.Find(marker).transform);
+        hero.FinishedEnteringScene(true, false);
+        OnFinishedEnteringScene?.Invoke();
+    }
+
     public void SetTimeScale(float newTimeScale) => Time.timeScale = newTimeScale;
 
     public void SetIsInventoryOpen(bool value) => playerData.isInventoryOpen = value;
@@ -89,14 +119,17 @@ public class GameManager : MonoBehaviour
     public void FadeSceneIn() => ScreenFaderUtils.Fade(ScreenFaderUtils.GetColour(), new Color(0f, 0f, 0f, 0f), 0.5f);
 
     /// <summary>Loads the scene, puts the hero at the entry gate, fades in and tells the listeners.</summary>
-    public void BeginSceneTransition(SceneLoadInfo info) => StartCoroutine(TransitionScene(info));
+    public void BeginSceneTransition(SceneLoadInfo info)
+    {
+        LastSceneLoad = new SceneLoad(info);
+        StartCoroutine(TransitionScene(info));
+    }
 
     private IEnumerator TransitionScene(SceneLoadInfo info)
     {
         IsInSceneTransition = IsLoadingSceneTransition = true;
         hasFinishedEnteringScene = false;
         yield return SceneManager.LoadSceneAsync(info.SceneName);
-        sceneName = info.SceneName;
         IsLoadingSceneTransition = false;
         var gate = TransitionPoint.TransitionPoints.FirstOrDefault(x => x.name == info.EntryGateName);
         if (gate != null && HeroController.instance != null)

@@ -20,6 +20,32 @@ namespace GlobalEnums
         Generic
     }
 
+    public enum GameState
+    {
+        PLAYING,
+        PAUSED
+    }
+
+    public enum GatePosition
+    {
+        top,
+        right,
+        left,
+        bottom,
+        door,
+        unknown
+    }
+
+    public enum MapZone
+    {
+        NONE
+    }
+
+    /// <summary>The hero's sounds; the plug-ins name them by number.</summary>
+    public enum HeroSounds
+    {
+    }
+
     public enum CollisionSide
     {
         top,

@@ -9,6 +9,8 @@ public partial class HeroController : MonoBehaviour
 {
     public static HeroController instance { get; private set; }
 
+    public static HeroController UnsafeInstance => instance;
+
     public HeroControllerStates cState = new();
 
     public float RUN_SPEED = 8.3f;
@@ -40,6 +42,35 @@ public partial class HeroController : MonoBehaviour
 
     public Rigidbody2D rb2d => GetComponent<Rigidbody2D>();
 
+    public Collider2D col2d => GetComponent<Collider2D>();
+
+    public HeroAudioController AudioCtrl => GetComponent<HeroAudioController>();
+
+    public float SPEED_TO_ENTER_SCENE_DOWN = -20f;
+
+    public float DEFAULT_GRAVITY = 1f;
+
+    public bool doingHazardRespawn;
+
+    public bool enteringVertically;
+
+    public bool exitedSuperDashing;
+
+    public bool exitedSprinting;
+
+    public bool CanInteract() => acceptingInput && cState.onGround;
+
+    /// <summary>Terrain (layer 8) right under the bottom of the hero's collider.</summary>
+    public bool CheckTouchingGround()
+    {
+        var bounds = col2d.bounds;
+        return Physics2D.Raycast(new Vector2(bounds.center.x, bounds.min.y), Vector2.down, 0.1f, 1 << 8).collider != null;
+    }
+
+    public void RegainControl() => acceptingInput = true;
+
+    public void AffectedByGravity(bool gravityApplies) => rb2d.gravityScale = gravityApplies ? DEFAULT_GRAVITY : 0f;
+
     /// <summary>A hit on the hero: health is taken when it can take damage, and the hero dies when none is left.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void TakeDamage(GameObject go, CollisionSide damageSide, int damageAmount, HazardType hazardType, DamagePropertyFlags damagePropertyFlags = DamagePropertyFlags.None)
@@ -47,7 +78,30 @@ public partial class HeroController : MonoBehaviour
         if (!CanTakeDamage()) return;
         playerData.TakeHealth(damageAmount, playerData.healthBlue > 0, false);
         if (playerData.health <= 0)
-            OnDeath?.Invoke();
+            StartCoroutine(Die(false, false));
+    }
+
+    /// <summary>Takes the health; a hit that leaves none kills the hero.</summary>
+    public void DoSpecialDamage(int damageAmount, bool deathOverride, string deathEventName, bool resetDeathCause, bool justTakeHealth, bool isFrostDamage)
+    {
+        playerData.TakeHealth(damageAmount, false, false);
+        if (playerData.health <= 0)
+            StartCoroutine(Die(false, isFrostDamage));
+    }
+
+    /// <summary>The hero dies and loses control, then the game respawns it.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public IEnumerator Die(bool nonLethal, bool frostDeath)
+    {
+        OnDeath?.Invoke();
+        acceptingInput = false;
+        yield return GameManager.instance.RespawnPlayer();
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void FinishedEnteringScene(bool setHazardMarker, bool preventRunBob)
+    {
+        cState.transitioning = false;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -91,11 +145,21 @@ public partial class HeroController : MonoBehaviour
     /// <summary>There is no terrain here, so the point itself is the ground.</summary>
     public Vector2 FindGroundPoint(Vector2 startPoint) => startPoint;
 
-    /// <summary>Puts the hero back at the spawn point.</summary>
+    /// <summary>The hero comes back at the marker; after a frame, unless the marker says it wakes up its own
+    /// way, it lies still for a second, then takes control.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerator Respawn(Transform spawnPoint)
     {
+        var marker = spawnPoint.GetComponent<RespawnMarker>();
         transform.position = spawnPoint.position;
-        yield break;
+        cState.facingRight = marker.respawnFacingRight;
+        yield return null;
+        if (!marker.customWakeUp)
+        {
+            rb2d.linearVelocity = Vector2.zero;
+            yield return new WaitForSeconds(1f);
+            RegainControl();
+        }
     }
 }
 

@@ -9,10 +9,19 @@ public class GameCameras : MonoBehaviour
 
     public Camera hudCamera;
 
+    public GameObject hudCanvas;
+
     private void Awake()
     {
         instance = this;
     }
+
+    private void OnDestroy()
+    {
+        if (instance == this) instance = null;
+    }
+
+    public void HUDIn() => hudCanvas.SetActive(true);
 }
 
 public class CameraController : MonoBehaviour

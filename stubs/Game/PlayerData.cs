@@ -21,6 +21,7 @@ public class PlayerData
     public string PreviousCrestID = "";
     public string respawnScene = "";
     public string respawnMarkerName = "";
+    public int tempRespawnType;
     public string tempRespawnScene = "";
     public string tempRespawnMarker = "";
     public string HeroCorpseScene = "";

@@ -1,6 +1,6 @@
-// Stand-in for the game's quests: quest assets with their type's icon, the manager that holds
-// them, and the player's record of accepted and completed quests.
-using System.Collections.Generic;
+// Stand-in for the game's quests: quest assets with their type's and popup icons, found by name
+// among the loaded quest objects, and the player's record of accepted and completed quests.
+using System.Linq;
 using UnityEngine;
 
 public class QuestType : ScriptableObject
@@ -13,11 +13,17 @@ public class BasicQuestBase : ScriptableObject
     public QuestType QuestType;
 }
 
-public class QuestManager : ManagerSingleton<QuestManager>
+public class FullQuestBase : BasicQuestBase
 {
-    public List<BasicQuestBase> masterList = new();
+    public Sprite popupIcon;
 
-    public static BasicQuestBase GetQuest(string questName) => Instance.masterList.Find(x => x.name == questName);
+    public Sprite GetPopupIcon() => popupIcon;
+}
+
+public static class QuestManager
+{
+    public static FullQuestBase GetQuest(string questName) =>
+        Resources.FindObjectsOfTypeAll<FullQuestBase>().FirstOrDefault(q => q.name == questName);
 }
 
 public class QuestCompletionData : NamedData<QuestCompletionData.Completion>

@@ -37,6 +37,8 @@ public class ToolItem : ScriptableObject
 {
     public ToolItemType type;
 
+    public int MaxAmount;
+
     public bool IsEquipped { get; set; }
 }
 
@@ -73,6 +75,17 @@ public class ToolItemManager : ManagerSingleton<ToolItemManager>
     public static List<ToolCrest> GetAllCrests() => Instance.crestList;
 
     public static ToolItem GetToolByName(string itemName) => Instance.toolItems.Find(x => x.name == itemName);
+
+    /// <summary>Whether a tool was short of its max; with doReplenish every tool is filled.</summary>
+    public static bool TryReplenishTools(bool doReplenish)
+    {
+        var tools = PlayerData.instance.Tools;
+        var anyShort = Instance.toolItems.Any(t => tools.GetData(t.name).AmountLeft < t.MaxAmount);
+        if (doReplenish)
+            foreach (var tool in Instance.toolItems)
+                tools.SetData(tool.name, new ToolItemsData.Data { AmountLeft = tool.MaxAmount });
+        return anyShort;
+    }
 
     /// <summary>Fills the crest's slots, in order, with the named tools ("" or null for none).</summary>
     public static void SetEquippedTools(string crestId, List<string> equippedTools) =>
