@@ -208,6 +208,8 @@ namespace UnityEngine
             invokes.RemoveAll(i => i.owner == obj);
         }
 
+        /// <summary>Like Unity: the copy's fields hold copies of arrays and lists, and references to objects
+        /// of the copied hierarchy point at their copies.</summary>
         internal static Object Clone(Object original, Transform parent)
         {
             if (original is Component component)
@@ -215,22 +217,31 @@ namespace UnityEngine
                 var go = (GameObject)Clone(component.gameObject, parent);
                 return go.GetComponent(original.GetType());
             }
+            var map = new Dictionary<Object, Object>();
             if (original is not GameObject source)
             {
                 var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-                CopyFields(original, copy);
+                CopyFields(original, copy, map);
                 copy.name = original.name + "(Clone)";
                 return copy;
             }
-            var clone = CloneHierarchy(source, parent);
+            var clone = CloneHierarchy(source, parent, map);
+            foreach (var (from, to) in map)
+                if (from is not GameObject and not Transform)
+                    CopyFields(from, to, map);
             clone.name = source.name + "(Clone)";
+            foreach (var (from, to) in map.Reverse())
+                if (from is GameObject go && go.activeSelf)
+                    ((GameObject)to).SetActive(true);
             return clone;
         }
 
-        private static GameObject CloneHierarchy(GameObject source, Transform parent)
+        private static GameObject CloneHierarchy(GameObject source, Transform parent, Dictionary<Object, Object> map)
         {
             var clone = new GameObject(source.name);
             clone.SetActive(false);
+            map[source] = clone;
+            map[source.transform] = clone.transform;
             clone.layer = source.layer;
             clone.tag = source.tag;
             if (parent != null) clone.transform.SetParent(parent, false);
@@ -240,22 +251,40 @@ namespace UnityEngine
             foreach (var c in source.components.Skip(1))
             {
                 var copy = (Component)Activator.CreateInstance(c.GetType(), true);
-                CopyFields(c, copy);
                 copy.gameObject = clone;
                 clone.components.Add(copy);
+                map[c] = copy;
             }
             foreach (var child in source.transform.children.ToList())
-                CloneHierarchy(child.gameObject, clone.transform);
-            if (source.activeSelf) clone.SetActive(true);
+                CloneHierarchy(child.gameObject, clone.transform, map);
             return clone;
         }
 
-        private static void CopyFields(object from, object to)
+        private static void CopyFields(object from, object to, Dictionary<Object, Object> map)
         {
             for (var t = from.GetType(); t != null && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
             foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 if (!f.IsInitOnly && f.Name != "awoken" && f.Name != "started")
-                    f.SetValue(to, f.GetValue(from));
+                    f.SetValue(to, CopyValue(f.GetValue(from), map));
+        }
+
+        private static object CopyValue(object value, Dictionary<Object, Object> map)
+        {
+            switch (value)
+            {
+                case Object o:
+                    return map.GetValueOrDefault(o, o);
+                case Array array:
+                    var copy = (Array)array.Clone();
+                    for (var i = 0; i < copy.Length; i++) copy.SetValue(CopyValue(copy.GetValue(i), map), i);
+                    return copy;
+                case IList list when value.GetType().IsGenericType:
+                    var listCopy = (IList)Activator.CreateInstance(value.GetType());
+                    foreach (var item in list) listCopy.Add(CopyValue(item, map));
+                    return listCopy;
+                default:
+                    return value;
+            }
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
