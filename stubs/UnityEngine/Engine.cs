@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -208,8 +209,8 @@ namespace UnityEngine
             invokes.RemoveAll(i => i.owner == obj);
         }
 
-        /// <summary>Like Unity: the copy's fields hold copies of arrays and lists, and references to objects
-        /// of the copied hierarchy point at their copies.</summary>
+        /// <summary>Like Unity: the copy's fields hold copies of arrays, lists and the game's own data objects,
+        /// and references to objects of the copied hierarchy point at their copies.</summary>
         internal static Object Clone(Object original, Transform parent)
         {
             if (original is Component component)
@@ -217,7 +218,7 @@ namespace UnityEngine
                 var go = (GameObject)Clone(component.gameObject, parent);
                 return go.GetComponent(original.GetType());
             }
-            var map = new Dictionary<Object, Object>();
+            var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             if (original is not GameObject source)
             {
                 var copy = (Object)Activator.CreateInstance(original.GetType(), true);
@@ -226,8 +227,8 @@ namespace UnityEngine
                 return copy;
             }
             var clone = CloneHierarchy(source, parent, map);
-            foreach (var (from, to) in map)
-                if (from is not GameObject and not Transform)
+            foreach (var (from, to) in map.ToList())
+                if (from is Component and not Transform)
                     CopyFields(from, to, map);
             clone.name = source.name + "(Clone)";
             foreach (var (from, to) in map.Reverse())
@@ -236,7 +237,7 @@ namespace UnityEngine
             return clone;
         }
 
-        private static GameObject CloneHierarchy(GameObject source, Transform parent, Dictionary<Object, Object> map)
+        private static GameObject CloneHierarchy(GameObject source, Transform parent, Dictionary<object, object> map)
         {
             var clone = new GameObject(source.name);
             clone.SetActive(false);
@@ -260,7 +261,7 @@ namespace UnityEngine
             return clone;
         }
 
-        private static void CopyFields(object from, object to, Dictionary<Object, Object> map)
+        private static void CopyFields(object from, object to, Dictionary<object, object> map)
         {
             for (var t = from.GetType(); t != null && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
             foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -268,12 +269,13 @@ namespace UnityEngine
                     f.SetValue(to, CopyValue(f.GetValue(from), map));
         }
 
-        private static object CopyValue(object value, Dictionary<Object, Object> map)
+        private static object CopyValue(object value, Dictionary<object, object> map)
         {
+            if (value != null && map.TryGetValue(value, out var mapped)) return mapped;
             switch (value)
             {
-                case Object o:
-                    return map.GetValueOrDefault(o, o);
+                case Object:
+                    return value;
                 case Array array:
                     var copy = (Array)array.Clone();
                     for (var i = 0; i < copy.Length; i++) copy.SetValue(CopyValue(copy.GetValue(i), map), i);
@@ -282,6 +284,14 @@ namespace UnityEngine
                     var listCopy = (IList)Activator.CreateInstance(value.GetType());
                     foreach (var item in list) listCopy.Add(CopyValue(item, map));
                     return listCopy;
+                case not null when value.GetType().IsClass && value is not Delegate && !value.GetType().Assembly.GetName().Name.StartsWith("System")
+                                   && value.GetType().Assembly != typeof(object).Assembly:
+                    var data = RuntimeHelpers.GetUninitializedObject(value.GetType());
+                    map[value] = data;
+                    for (var t = value.GetType(); t != null; t = t.BaseType)
+                    foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        f.SetValue(data, CopyValue(f.GetValue(value), map));
+                    return data;
                 default:
                     return value;
             }
