@@ -118,7 +118,8 @@ public class GameManager : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void FadeSceneIn() => ScreenFaderUtils.Fade(ScreenFaderUtils.GetColour(), new Color(0f, 0f, 0f, 0f), 0.5f);
 
-    /// <summary>Loads the scene, puts the hero at the entry gate, fades in and tells the listeners.</summary>
+    /// <summary>Loads the scene, puts the hero at the entry gate (respawning: at the respawn marker of that
+    /// name), fades in and tells the listeners.</summary>
     public void BeginSceneTransition(SceneLoadInfo info)
     {
         LastSceneLoad = new SceneLoad(info);
@@ -134,6 +135,11 @@ public class GameManager : MonoBehaviour
         var gate = TransitionPoint.TransitionPoints.FirstOrDefault(x => x.name == info.EntryGateName);
         if (gate != null && HeroController.instance != null)
             HeroController.instance.transform.position = gate.transform.position;
+        if (RespawningHero)
+        {
+            RespawningHero = false;
+            yield return HeroController.instance.Respawn(GameObject.Find(info.EntryGateName).transform);
+        }
         IsInSceneTransition = false;
         hasFinishedEnteringScene = true;
         FadeSceneIn();
