@@ -162,7 +162,7 @@ public class PantheonBossRushTests
     }
 
     [Fact]
-    public void VoidRushUsesTheVoidEncounterAndADeathEndsIt()
+    public void VoidRushUsesVoidEncountersWhereTheyExistAndADeathEndsIt()
     {
         Start("Savage Beastfly", "Moss Mother");
         _data.defeatedBoneFlyerGiant = true;
@@ -172,7 +172,12 @@ public class PantheonBossRushTests
         Assert.True(_data.blackThreadWorld);
         Engine.Run(2f);
         Assert.Equal("Ant_19", Scene);
-        (_data.tempRespawnScene, _data.tempRespawnMarker, _data.geo) = ("Ant_19", "left1", 0);
+        Boss().Hit(new HitInstance { DamageDealt = 100 });
+        Engine.Run(5f);
+        Assert.Equal("Ant_19", Scene);
+        Engine.Run(2f);
+        Assert.Equal(("Tut_03", "Moss Mother"), (Scene, BossRushController.Instance.CurrentEncounter.Name));
+        (_data.tempRespawnScene, _data.tempRespawnMarker, _data.geo) = ("Tut_03", "left1", 0);
         Hit(5);
         Engine.Run(3f);
         AssertBackAtBench();
