@@ -165,7 +165,7 @@ public class PantheonBossRushTests
     public void VoidRushUsesVoidEncountersWhereTheyExistAndADeathEndsIt()
     {
         Start("Savage Beastfly", "Moss Mother");
-        _data.defeatedBoneFlyerGiant = true;
+        _data.defeatedBoneFlyerGiant = _data.blackThreadWorld = true;
         StartAct1(true);
 
         Assert.Equal("Savage Beastfly (Void)", BossRushController.Instance.CurrentEncounter.Name);
@@ -181,7 +181,7 @@ public class PantheonBossRushTests
         Hit(5);
         Engine.Run(3f);
         AssertBackAtBench();
-        Assert.Equal((true, false), (_data.defeatedBoneFlyerGiant, _data.blackThreadWorld));
+        Assert.Equal((true, true), (_data.defeatedBoneFlyerGiant, _data.blackThreadWorld));
     }
 
     [Fact]
