@@ -261,6 +261,7 @@ public class BossRushController : MonoBehaviour
         // encounter and its delay is used.
         if (!_sequence.TryGetNext(out var encounter))
         {
+            _sequence.Previous().OnExit?.Invoke();
             BeginBossRushCompletion(_sequence.Previous().TransitionDelay);
             return;
         }

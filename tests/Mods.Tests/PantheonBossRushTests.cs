@@ -18,8 +18,8 @@ public class PantheonBossRushTests
     private HeroController _hero;
     private PlayerData _data;
 
-    /// <summary>A new game with act1.txt holding the names (none: the defaults), a hero with 5 health and
-    /// 100 rosaries resting at the bench "Bench" of scene "Bench_Room", the HUD, and the rush controller the
+    /// <summary>A new game with act1.txt holding the names (none: the defaults), a hero with 5 health,
+    /// 100 rosaries and the Last Judge defeated resting at the bench "Bench" of scene "Bench_Room", the HUD, and the rush controller the
     /// plug-in adds on the first level (its menu needs the game's HUD, so it is not built). The boss list
     /// folder is the first game's, which BossLists keeps; the file is read when the plug-in loads.</summary>
     private void Start(params string[] act1)
@@ -40,6 +40,7 @@ public class PantheonBossRushTests
         gm.gameObject.AddComponent<BossRushController>();
         _data = PlayerData.instance;
         _data.geo = 100;
+        _data.defeatedLastJudge = true;
         _data.respawnScene = "Bench_Room";
         _data.respawnMarkerName = "Bench";
         SceneManager.sceneLoaded += (scene, _) => Build(scene.name);
@@ -72,7 +73,7 @@ public class PantheonBossRushTests
         {
             "Tut_03" => "Black Thread States/Normal World/Battle Scene/Wave 1/Mossbone Mother",
             "Ant_19" => "Boss Control/Boss Scene/Bone Flyer Giant",
-            "Bone_15" => "Boss Scene/Skull King",
+            "Bone_East_08" => "Boss Scene Beastfly/Beastfly States/Active/Bone Flyer Giant",
             _ => null
         };
         if (scene == "Bench_Room")
@@ -121,7 +122,7 @@ public class PantheonBossRushTests
         Assert.Equal("Bench_Room", Scene);
         Assert.Equal(BenchAt, _hero.transform.position);
         Assert.Equal(("Bench_Room", "Bench"), (_data.respawnScene, _data.respawnMarkerName));
-        Assert.Equal((5, 100), (_data.health, _data.geo));
+        Assert.Equal((5, 100, true), (_data.health, _data.geo, _data.defeatedLastJudge));
         Assert.False(BossRushController.Instance.IsActive);
         Assert.DoesNotContain("[Error", TestGame.Log);
     }
@@ -130,10 +131,10 @@ public class PantheonBossRushTests
     public void Act1RushGoesFromItsListsBenchToTheBossAndPutsEverythingBack()
     {
         Start("Bench", "Moss Mother");
-        _data.defeatedMossMother = _data.hasDash = true;
+        _data.hasDash = true;
         StartAct1(false);
 
-        Assert.Equal((false, true, true), (_data.defeatedMossMother, _data.encounteredBellBeast, _data.hasDash));
+        Assert.Equal((false, true, true), (_data.defeatedLastJudge, _data.encounteredBellBeast, _data.hasDash));
         Engine.Run(2f);
         Assert.Equal("Belltown_Room_Spare", Scene);
         Assert.True(_data.BelltownFurnishingDesk);
@@ -158,7 +159,7 @@ public class PantheonBossRushTests
         Assert.Equal("Tut_03", Scene);
         Engine.Run(4f);
         AssertBackAtBench();
-        Assert.Equal((true, false, true, false), (_data.defeatedMossMother, _data.encounteredBellBeast, _data.hasDash, _data.BelltownFurnishingDesk));
+        Assert.Equal((false, true, false), (_data.encounteredBellBeast, _data.hasDash, _data.BelltownFurnishingDesk));
     }
 
     [Fact]
@@ -191,11 +192,11 @@ public class PantheonBossRushTests
         var ui = new GameObject("Bosses");
         ui.SetActive(false);
         var bosses = ui.AddComponent<BossesUIController>();
-        var skullKing = BossRegistry.BossInfoByName["Skull King"];
+        var beastfly = BossRegistry.BossInfoByName["Bone Flyer Giant"];
 
-        Run(bosses, "TransitionToChallenge", skullKing, 0, ChallengeMode.DoubleDamage);
+        Run(bosses, "TransitionToChallenge", beastfly, 1, ChallengeMode.DoubleDamage);
         Engine.Run(2f);
-        Assert.Equal("Bone_15", Scene);
+        Assert.Equal("Bone_East_08", Scene);
         Hit(1);
         Assert.Equal(3, _data.health);
         Boss().Hit(new HitInstance { DamageDealt = 1000 });
@@ -205,9 +206,9 @@ public class PantheonBossRushTests
         Assert.Equal(4, _data.health);
 
         _data.health = 5;
-        Run(bosses, "TransitionToChallenge", skullKing, 0, ChallengeMode.Hitless);
+        Run(bosses, "TransitionToChallenge", beastfly, 1, ChallengeMode.Hitless);
         Engine.Run(2f);
-        Assert.Equal("Bone_15", Scene);
+        Assert.Equal("Bone_East_08", Scene);
         Hit(1);
         Assert.Equal(0, _data.health);
         Engine.Run(3f);
