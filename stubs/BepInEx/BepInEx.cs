@@ -199,9 +199,12 @@ namespace BepInEx.Configuration
     {
         private T _value;
 
-        internal ConfigEntry(ConfigDefinition definition, T defaultValue, string description)
+        private readonly ConfigFile _file;
+
+        internal ConfigEntry(ConfigFile file, ConfigDefinition definition, T defaultValue, string description)
             : base(definition, typeof(T), defaultValue, description)
         {
+            _file = file;
             _value = defaultValue;
         }
 
@@ -214,6 +217,7 @@ namespace BepInEx.Configuration
             {
                 if (Equals(_value, value)) return;
                 _value = value;
+                if (_file.SaveOnConfigSet) _file.Save();
                 SettingChanged?.Invoke(this, EventArgs.Empty);
             }
         }
@@ -225,7 +229,8 @@ namespace BepInEx.Configuration
         }
     }
 
-    /// <summary>A settings file in BepInEx's format: values read back when bound, written by Save().</summary>
+    /// <summary>A settings file in BepInEx's format: values read back when bound, written by Save() and,
+    /// while SaveOnConfigSet is on, whenever a set changes a value.</summary>
     public class ConfigFile
     {
         private readonly List<ConfigEntryBase> _entries = new();
@@ -240,11 +245,13 @@ namespace BepInEx.Configuration
 
         public string ConfigFilePath { get; }
 
+        public bool SaveOnConfigSet { get; set; } = true;
+
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description = null)
         {
             var existing = _entries.FirstOrDefault(e => e.Definition.Section == section && e.Definition.Key == key);
             if (existing != null) return (ConfigEntry<T>)existing;
-            var entry = new ConfigEntry<T>(new ConfigDefinition(section, key), defaultValue, description);
+            var entry = new ConfigEntry<T>(this, new ConfigDefinition(section, key), defaultValue, description);
             if (_orphans.Remove((section, key), out var stored))
                 entry.SetSerializedValue(stored);
             _entries.Add(entry);

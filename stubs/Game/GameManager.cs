@@ -119,7 +119,7 @@ public class GameManager : MonoBehaviour
     public void FadeSceneIn() => ScreenFaderUtils.Fade(ScreenFaderUtils.GetColour(), new Color(0f, 0f, 0f, 0f), 0.5f);
 
     /// <summary>Loads the scene, puts the hero at the entry gate (respawning: at the respawn marker of that
-    /// name), fades in and tells the listeners.</summary>
+    /// name), fades in, and the hero and the listeners are told it has entered.</summary>
     public void BeginSceneTransition(SceneLoadInfo info)
     {
         LastSceneLoad = new SceneLoad(info);
@@ -143,6 +143,7 @@ public class GameManager : MonoBehaviour
         IsInSceneTransition = false;
         hasFinishedEnteringScene = true;
         FadeSceneIn();
+        if (HeroController.instance != null) HeroController.instance.FinishedEnteringScene(true, false);
         OnFinishedEnteringScene?.Invoke();
     }
 }

@@ -311,12 +311,14 @@ namespace UnityEngine
                 c.done = true;
         }
 
-        /// <summary>Resumes the routine; its yielded value decides when it runs next.</summary>
+        /// <summary>Resumes the routine; its yielded value decides when it runs next, no earlier than the next
+        /// frame's update part but for WaitForEndOfFrame.</summary>
         private static void Step(Coroutine c)
         {
             if (c.done) return;
             c.wait = null;
             c.atEndOfFrame = false;
+            c.frame = Time.frameCount;
             bool more;
             try
             {
@@ -367,6 +369,7 @@ namespace UnityEngine
             foreach (var c in Coroutines.ToList())
             {
                 if (c.done || c.atEndOfFrame != endOfFrame || !c.owner || !c.owner.gameObject.activeInHierarchy) continue;
+                if (!endOfFrame && c.frame == Time.frameCount) continue;
                 if (c.wait == null || c.wait()) Step(c);
             }
         }
@@ -417,6 +420,7 @@ namespace UnityEngine
         internal Func<bool> wait;
         internal bool atEndOfFrame;
         internal bool done;
+        internal int frame;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {

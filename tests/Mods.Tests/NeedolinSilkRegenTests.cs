@@ -121,7 +121,7 @@ public class NeedolinSilkRegenTests
     }
 
     [Fact]
-    public void TheWindowChangesTheSettingsAndSavesOnClose()
+    public void TheWindowChangesTheSettingsInTheFile()
     {
         Start();
         var file = Path.Combine(TestGame.ConfigPath, "Silksong.NeedolinSilkRegen.cfg");
@@ -141,14 +141,13 @@ public class NeedolinSilkRegenTests
         Engine.Frame();
         Assert.Equal((false, true, true), (PlayRegenSound.Value, RequireSpiderStrings.Value, IgnoreRegenMax.Value));
         Assert.Equal((4, 2, 50), (SilkRegen.Value, SilkRegenExtra.Value, SilkRegenLimit.Value));
-        Assert.Contains("SilkRegen = 1", File.ReadAllText(file));
+        var saved = File.ReadAllText(file);
+        foreach (var line in new[] { "PlayRegenSound = false", "RequireSpiderStrings = true", "IgnoreRegenMax = true", "SilkRegen = 4", "SilkRegenExtra = 2", "SilkRegenLimit = 50" })
+            Assert.Contains(line, saved);
 
         GUI.Click("Save and Close");
         Engine.Frame();
         Engine.Frame();
         Assert.Empty(GUI.Texts);
-        var saved = File.ReadAllText(file);
-        foreach (var line in new[] { "PlayRegenSound = false", "RequireSpiderStrings = true", "IgnoreRegenMax = true", "SilkRegen = 4", "SilkRegenExtra = 2", "SilkRegenLimit = 50" })
-            Assert.Contains(line, saved);
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using Silksong;
 using UnityEngine;
@@ -16,8 +17,8 @@ public class RebirthAnywhereTests
     private GameManager _gm;
     private GameObject _hud;
 
-    /// <summary>A new game with a hero on the ground, the game manager, the HUD out and a bench in scene
-    /// "Bench_Room". The plug-in's records are static and outlive a new game, so each test enters rooms
+    /// <summary>A new game with a hero on the ground, the game manager, the HUD out and a bench that scene
+    /// "Bench_Room" holds. The plug-in's records are static and outlive a new game, so each test enters rooms
     /// of its own.</summary>
     private void Start()
     {
@@ -34,7 +35,10 @@ public class RebirthAnywhereTests
         box.offset = new Vector2(0f, -0.1f);
         _hero = hero.AddComponent<HeroController>();
         _hero.cState.onGround = true;
-        Keep(new GameObject("Bench")).AddComponent<RespawnMarker>().transform.position = BenchAt;
+        SceneManager.sceneLoaded += (scene, _) =>
+        {
+            if (scene.name == "Bench_Room") new GameObject("Bench").AddComponent<RespawnMarker>().transform.position = BenchAt;
+        };
         PlayerData.instance.health = 5;
         PlayerData.instance.respawnScene = "Bench_Room";
         PlayerData.instance.respawnMarkerName = "Bench";
@@ -46,18 +50,18 @@ public class RebirthAnywhereTests
         return go;
     }
 
-    /// <summary>The hero enters scene by gate (standing at gateAt; room builds the rest) and has walked
-    /// in to heroAt when it finishes entering.</summary>
-    private void Enter(string scene, string gate, Vector3 gateAt, Vector3 heroAt, Vector2 entryOffset = default, Action room = null)
+    /// <summary>The hero walks through a gate of the room it is in to scene's gate (standing at gateAt; room
+    /// builds the rest), where it stands when it has entered.</summary>
+    private void Enter(string scene, string gate, Vector3 gateAt, Vector2 entryOffset = default, Action room = null)
     {
-        _gm.BeginSceneTransition(new GameManager.SceneLoadInfo { SceneName = scene, EntryGateName = gate });
+        var exit = new GameObject("exit").AddComponent<TransitionPoint>();
+        (exit.targetScene, exit.entryPoint) = (scene, gate);
+        exit.OnTriggerEnter2D(_hero.col2d);
         var point = new GameObject(gate).AddComponent<TransitionPoint>();
         point.transform.position = gateAt;
         point.entryOffset = entryOffset;
         room?.Invoke();
         Engine.Frame();
-        _hero.transform.position = heroAt;
-        _hero.FinishedEnteringScene(true, false);
     }
 
     private static void Box(int layer, Vector3 center, Vector2 size)
@@ -88,7 +92,7 @@ public class RebirthAnywhereTests
     private static string[] Marked(string scene) =>
         Object.FindObjectsOfType<RespawnMarker>().Select(m => m.name).Where(n => n.StartsWith(scene + "|")).ToArray();
 
-    private static bool Enabled => TestGame.Plugin<RebirthAnywhere>().Config.Bind("General", "EnableModFeature", true).Value;
+    private static bool Enabled => File.ReadAllText(TestGame.Plugin<RebirthAnywhere>().Config.ConfigFilePath).Contains("EnableModFeature = true");
 
     private static void AssertAt(Vector3 expected, Vector3 actual) => Assert.True(expected == actual, $"{actual} is not {expected}");
 
@@ -96,19 +100,19 @@ public class RebirthAnywhereTests
     public void EnteringARoomLeavesAPersistentMarkerWhereTheHeroStands()
     {
         Start();
-        Enter("Room_A", "left1", new Vector3(0f, 1f), new Vector3(10f, 1f));
-        AssertAt(new Vector3(10f, 1f), Marker("Room_A|left1").transform.position);
+        Enter("Room_A", "door2", new Vector3(10f, 1f));
+        AssertAt(new Vector3(10f, 1f), Marker("Room_A|door2").transform.position);
         SceneManager.LoadScene("Room_Z");
-        Assert.NotNull(Marker("Room_A|left1"));
+        Assert.NotNull(Marker("Room_A|door2"));
 
         // Near a side gate the marker sits 2.7 units inward of the gate's entry point.
-        Enter("Room_B", "left2", new Vector3(0f, 1f), new Vector3(1f, 1f), new Vector2(0.5f, 0f));
+        Enter("Room_B", "left2", new Vector3(0f, 1f), new Vector2(0.5f, 0f));
         AssertAt(new Vector3(3.2f, 1f), Marker("Room_B|left2").transform.position);
-        Enter("Room_C", "right1", new Vector3(20f, 1f), new Vector3(18f, 1f), new Vector2(-0.5f, 0f));
+        Enter("Room_C", "right1", new Vector3(20f, 1f), new Vector2(-0.5f, 0f));
         AssertAt(new Vector3(16.8f, 1f), Marker("Room_C|right1").transform.position);
 
         SceneTeleportMap.AddRespawnPoint("Room_D", "door1");
-        Enter("Room_D", "door1", new Vector3(0f, 1f), new Vector3(10f, 1f));
+        Enter("Room_D", "door1", new Vector3(0f, 1f));
         Assert.Null(Marker("Room_D|door1"));
     }
 
@@ -116,13 +120,13 @@ public class RebirthAnywhereTests
     public void ATopGateMarkerDropsToTerrainBelowOrGetsTheFreeFallZ()
     {
         Start();
-        Enter("Top_A", "top1", new Vector3(0f, 20f), new Vector3(1f, 15f), room: () => Box(8, new Vector3(0f, 4f), new Vector2(10f, 2f)));
-        AssertAt(new Vector3(1f, 6.31f), Marker("Top_A|top1").transform.position);
+        Enter("Top_A", "top1", new Vector3(0f, 20f), room: () => Box(8, new Vector3(0f, 4f), new Vector2(10f, 2f)));
+        AssertAt(new Vector3(0f, 6.31f), Marker("Top_A|top1").transform.position);
 
-        Enter("Top_B", "top1", new Vector3(0f, 20f), new Vector3(1f, 15f), room: () => Box(13, new Vector3(0f, 4f), new Vector2(10f, 2f)));
-        AssertAt(new Vector3(1f, 15f, 250904f), Marker("Top_B|top1").transform.position);
-        Enter("Top_C", "top1", new Vector3(0f, 20f), new Vector3(1f, 15f));
-        AssertAt(new Vector3(1f, 15f, 250904f), Marker("Top_C|top1").transform.position);
+        Enter("Top_B", "top1", new Vector3(0f, 20f), room: () => Box(13, new Vector3(0f, 4f), new Vector2(10f, 2f)));
+        AssertAt(new Vector3(0f, 20f, 250904f), Marker("Top_B|top1").transform.position);
+        Enter("Top_C", "top1", new Vector3(0f, 20f));
+        AssertAt(new Vector3(0f, 20f, 250904f), Marker("Top_C|top1").transform.position);
     }
 
     [Fact]
@@ -132,15 +136,15 @@ public class RebirthAnywhereTests
         var tool = new ToolItem { name = "Straight Pin", MaxAmount = 5 };
         Keep(new GameObject("ToolItemManager")).AddComponent<ToolItemManager>().toolItems.Add(tool);
         PlayerData.instance.Tools.SetData(tool.name, new ToolItemsData.Data { AmountLeft = 1 });
-        Enter("Death_A", "left1", new Vector3(0f, 1f), new Vector3(10f, 1f));
+        Enter("Death_A", "left1", new Vector3(0f, 1f));
         _gm.SetCurrentMapZoneAsRespawn();
         Assert.Equal(("Bench_Room", "Bench"), Die());
         AssertAt(BenchAt, _hero.transform.position);
         Assert.Equal(1, PlayerData.instance.Tools.GetData(tool.name).AmountLeft);
 
-        Enter("Death_B", "left1", new Vector3(0f, 1f), new Vector3(10f, 1f));
+        Enter("Death_B", "left1", new Vector3(0f, 1f));
         Assert.Equal(("Death_B", "Death_B|left1"), Die());
-        AssertAt(new Vector3(10f, 1f), _hero.transform.position);
+        AssertAt(new Vector3(2.7f, 1f), _hero.transform.position);
         Assert.Equal(5, PlayerData.instance.Tools.GetData(tool.name).AmountLeft);
     }
 
@@ -148,7 +152,7 @@ public class RebirthAnywhereTests
     public void KeysMarkToggleAndKillOnlyWhilePlayingWithTheInventoryClosed()
     {
         Start();
-        Enter("Keys_A", "left1", new Vector3(0f, 1f), new Vector3(10f, 1f));
+        Enter("Keys_A", "left1", new Vector3(0f, 1f));
         _hero.transform.position = new Vector3(30f, 2f);
         _gm.GameState = GlobalEnums.GameState.PAUSED;
         Press(KeyCode.F8, KeyCode.F9, KeyCode.F10);
@@ -170,18 +174,20 @@ public class RebirthAnywhereTests
 
         Press(KeyCode.F9);
         Assert.False(Enabled);
-        Enter("Keys_B", "left1", new Vector3(0f, 1f), new Vector3(10f, 1f));
+        Enter("Keys_B", "left1", new Vector3(0f, 1f));
         Assert.Empty(Marked("Keys_B"));
         Assert.Equal(("Bench_Room", "Bench"), Die());
 
         Press(KeyCode.F9);
         Assert.True(Enabled);
         Assert.Equal(("Bench_Room", "Bench"), Die());
-        Enter("Keys_C", "left1", new Vector3(0f, 1f), new Vector3(10f, 1f));
+        Enter("Keys_C", "left1", new Vector3(0f, 1f));
         Press(KeyCode.F10);
         Engine.Run(1.5f);
         Assert.Equal(0, PlayerData.instance.health);
+        Assert.Equal("Bench_Room", SceneManager.GetActiveScene().name);
         AssertAt(BenchAt, _hero.transform.position);
+        Assert.True(_hero.acceptingInput);
     }
 
     [Fact]
@@ -203,7 +209,7 @@ public class RebirthAnywhereTests
             Engine.Run(0.2f);
             Assert.Equal(["Toggle\nRebirth", "Gen\nRespawn\nMarker", "Rebirth"], window.Buttons.Select(b => b.Text));
 
-            Enter("Menu_A", "left1", new Vector3(0f, 1f), new Vector3(10f, 1f));
+            Enter("Menu_A", "left1", new Vector3(0f, 1f));
             _hero.transform.position = new Vector3(30f, 2f);
             window.Press("Gen\nRespawn\nMarker");
             var mark = Assert.Single(Marked("Menu_A"), n => n != "Menu_A|left1");
@@ -227,7 +233,7 @@ public class RebirthAnywhereTests
     public void AnAirborneRespawnAtAFreeFallMarkerFallsInForThatRespawnOnly()
     {
         Start();
-        Enter("Fall_A", "top1", new Vector3(0f, 20f), new Vector3(1f, 15f));
+        Enter("Fall_A", "top1", new Vector3(0f, 20f));
         var marker = Marker("Fall_A|top1");
         Die();
         AssertAt(marker.transform.position, _hero.transform.position);
@@ -236,7 +242,7 @@ public class RebirthAnywhereTests
         Assert.False(marker.customWakeUp);
 
         // Standing on terrain at the same marker, the hero wakes up the usual way.
-        Box(8, new Vector3(1f, 13.2f), new Vector2(4f, 1f));
+        Box(8, new Vector3(0f, 18.2f), new Vector2(4f, 1f));
         _hud.SetActive(false);
         Die();
         Assert.Equal(Vector2.zero, _hero.rb2d.linearVelocity);

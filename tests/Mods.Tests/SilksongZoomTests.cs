@@ -28,7 +28,7 @@ public class SilksongZoomTests
     }
 
     [Fact]
-    public void TheMenuWindowEditsTheZoomAndSavesOnClose()
+    public void TheMenuWindowEditsTheZoomInTheFile()
     {
         TestGame.Start();
         var zoom = TestGame.Plugin<SilksongZoom.SilksongZoom>().Config.Bind("General", "ZoomLevel", 1f);
@@ -43,10 +43,9 @@ public class SilksongZoomTests
 
         GUI.SetSlider(0, 0.5f);
         Engine.Frame();
-        Assert.Contains("ZoomLevel = 1", File.ReadAllText(Cfg));
+        Assert.Contains("ZoomLevel = 0.5", File.ReadAllText(Cfg));
         GUI.Click("Close / Save");
         Engine.Frame();
-        Assert.Contains("ZoomLevel = 0.5", File.ReadAllText(Cfg));
         Engine.Frame();
         Assert.Empty(GUI.Texts);
     }

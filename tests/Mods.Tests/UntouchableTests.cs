@@ -54,7 +54,7 @@ public class UntouchableTests
     }
 
     [Fact]
-    public void TheWindowSetsTheModeOnTheHeroAndSavesOnClose()
+    public void TheWindowSetsTheModeOnTheHeroAndInTheFile()
     {
         var (hero, _, mode) = Start();
         var file = TestGame.Plugin<UntouchablePlugin>().Config.ConfigFilePath;
@@ -69,12 +69,11 @@ public class UntouchableTests
         GUI.Click("真·无敌 (上帝模式)");
         Engine.Frame();
         Assert.Equal((Invincible, 0), (mode.Value, hero.damageMode));
-        Assert.Contains("Mode = Off", File.ReadAllText(file));
+        Assert.Contains("Mode = Invincible", File.ReadAllText(file));
 
         GUI.Click("确定并返回");
         Engine.Frame();
         Engine.Frame();
-        Assert.Contains("Mode = Invincible", File.ReadAllText(file));
         Assert.Empty(GUI.Texts);
     }
 }
