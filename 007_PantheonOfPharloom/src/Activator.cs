@@ -30,7 +30,6 @@ internal class Activator : MonoBehaviour
         {
             return;
         }
-        _setupButtons = true;
         var bitmap = new Texture2D(2, 2);
         byte[] bytes = File.ReadAllBytes(BepInEx.Paths.PluginPath + "/PantheonOfPharloom/icon.png");
         bitmap.LoadImage(bytes);
@@ -40,7 +39,7 @@ internal class Activator : MonoBehaviour
         // The Unity object comparison also catches a destroyed window, not just a null reference.
         if (c == false) return;
             
-        
+        _setupButtons = true;
         c.RegisterButton(new CircularButtonItem(
             Sprite.Create(bitmap, new Rect(0, 0, bitmap.width, bitmap.height), new Vector2(0.5f, 0.5f)),
             "",

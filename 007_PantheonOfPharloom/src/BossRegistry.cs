@@ -90,9 +90,16 @@ namespace PantheonOfPharloom
                                 // its pre-fight state. If there is no saved entry, nothing
                                 // changes.
                                 if (SceneData.instance.persistentBools.scenes.TryGetValue("Weave_03", out var map) && map.TryGetValue("Boss Scene", out var data))
+                                {
+                                    CacheStack<bool>.Cache(data.Value);
                                     data.Value = false;
+                                }
                             },
                             AfterEnter = () => ScaleTransitionHP("Mossbone Mother A", "Control", NailType.Sharpened, "HP P2", "HP Call Buddy", "HP Half"),
+                            OnExit = () => {
+                                if (SceneData.instance.persistentBools.scenes.TryGetValue("Weave_03", out var map) && map.TryGetValue("Boss Scene", out var data))
+                                    data.Value = CacheStack<bool>.Get();
+                            },
                             CustomSpawnPoint = new Vector2(15, 21),
                             ScaleHealth = ScaleToSharpenedNail
                         },
@@ -139,7 +146,8 @@ namespace PantheonOfPharloom
                             SceneInfo = new GameManager.SceneLoadInfo(){ SceneName = "Bone_East_08", EntryGateName = "right1" },
                             BeforeEnter = () => {
                                 // The fight is gated on this quest being accepted, so it is marked
-                                // accepted before loading.
+                                // accepted before loading; OnExit puts the player's own state back.
+                                CacheStack<QuestCompletionData.Completion>.Cache(PlayerData.instance.QuestCompletionData.GetData("Beastfly Hunt"));
                                 PlayerData.instance.QuestCompletionData.SetData("Beastfly Hunt", QuestCompletionData.Accepted);
                                 // The two bools are cached before being overwritten, and
                                 // CacheUtils.Restore in OnExit puts them back. Caching has to
@@ -148,7 +156,10 @@ namespace PantheonOfPharloom
                                 PlayerData.instance.defeatedBoneFlyerGiantGolemScene = false;
                                 PlayerData.instance.defeatedSongGolem = true;
                             },
-                            OnExit = () => CacheUtils.Restore(),
+                            OnExit = () => {
+                                CacheUtils.Restore();
+                                PlayerData.instance.QuestCompletionData.SetData("Beastfly Hunt", CacheStack<QuestCompletionData.Completion>.Get());
+                            },
                             BossPathFromRoot = new string[]{ "Boss Scene Beastfly/Beastfly States/Active/Bone Flyer Giant" },
                             CustomSpawnPoint = new Vector2(82f, 8),
                             ScaleHealth = ScaleToHivesteelNail
@@ -180,6 +191,7 @@ namespace PantheonOfPharloom
                             Name = "Savage Beastfly 2 (Void)",
                             SceneInfo = new GameManager.SceneLoadInfo(){ SceneName = "Bone_East_08", EntryGateName = "right1" },
                             BeforeEnter = () => {
+                                CacheStack<QuestCompletionData.Completion>.Cache(PlayerData.instance.QuestCompletionData.GetData("Beastfly Hunt"));
                                 PlayerData.instance.QuestCompletionData.SetData("Beastfly Hunt", QuestCompletionData.Accepted);
                                 // Caches all three bools that are overwritten next. Each
                                 // CachePlayerDataBools call needs its own Restore in OnExit.
@@ -188,7 +200,10 @@ namespace PantheonOfPharloom
                                 PlayerData.instance.defeatedSongGolem = true;
                                 PlayerData.instance.blackThreadWorld = true;
                             },
-                            OnExit = () => CacheUtils.Restore(),
+                            OnExit = () => {
+                                CacheUtils.Restore();
+                                PlayerData.instance.QuestCompletionData.SetData("Beastfly Hunt", CacheStack<QuestCompletionData.Completion>.Get());
+                            },
                             BossPathFromRoot = new string[]{ "Boss Scene Beastfly/Beastfly States/Active/Bone Flyer Giant" },
                             CustomSpawnPoint = new Vector2(82f, 8f),
                             ScaleHealth = ScaleToShiningNail
@@ -464,11 +479,17 @@ namespace PantheonOfPharloom
                                 GameManager.instance.playerData.encounteredLastJudge = true;
                                 GameManager.instance.playerData.defeatedLastJudge = false; 
                                 // Clears the saved "Last Judge" state so the boss is not treated
-                                // as already beaten on load.
+                                // as already beaten on load; OnExit puts it back.
                                 if (SceneData.instance.persistentBools.scenes.TryGetValue("Coral_Judge_Arena", out var map) && map.TryGetValue("Last Judge", out var data))
+                                {
+                                    CacheStack<bool>.Cache(data.Value);
                                     data.Value = false;
+                                }
                             },
-                            OnExit = () => { },
+                            OnExit = () => {
+                                if (SceneData.instance.persistentBools.scenes.TryGetValue("Coral_Judge_Arena", out var map) && map.TryGetValue("Last Judge", out var data))
+                                    data.Value = CacheStack<bool>.Get();
+                            },
                             BossPathFromRoot = new string[]{ "Boss Scene/Last Judge" },
                             TransitionDelay = 0,
                             CustomSpawnPoint = new Vector2(25, 25),
@@ -686,9 +707,15 @@ namespace PantheonOfPharloom
                             BeforeEnter = () => {
                                 // Clears the saved dancer state so the fight spawns again.
                                 if (SceneData.instance.persistentBools.scenes.TryGetValue("Clover_10", out var map) && map.TryGetValue("Dancer A", out var data))
+                                {
+                                    CacheStack<bool>.Cache(data.Value);
                                     data.Value = false;
+                                }
                             },
-                            OnExit = () => { },
+                            OnExit = () => {
+                                if (SceneData.instance.persistentBools.scenes.TryGetValue("Clover_10", out var map) && map.TryGetValue("Dancer A", out var data))
+                                    data.Value = CacheStack<bool>.Get();
+                            },
                             TransitionDelay = 0,
                             BossPathFromRoot = new string[]{ "Boss Scene/Dancer Control/Dancer A" },
                             CustomSpawnPoint = new Vector2(93, 38),
@@ -723,6 +750,7 @@ namespace PantheonOfPharloom
                             Name = "Pinstress",
                             SceneInfo = new GameManager.SceneLoadInfo() { SceneName = "Peak_07", EntryGateName = "top2" },
                             BeforeEnter = () => {
+                                CacheStack<QuestCompletionData.Completion>.Cache(PlayerData.instance.QuestCompletionData.GetData("Pinstress Battle"));
                                 PlayerData.instance.QuestCompletionData.SetData("Pinstress Battle", QuestCompletionData.Accepted);
                                 CacheUtils.CachePlayerDataBools("blackThreadWorld");
                                 PlayerData.instance.blackThreadWorld = true;
@@ -738,6 +766,7 @@ namespace PantheonOfPharloom
                             },
                             OnExit = () => {
                                 CacheUtils.Restore();
+                                PlayerData.instance.QuestCompletionData.SetData("Pinstress Battle", CacheStack<QuestCompletionData.Completion>.Get());
                             },
                             SpecialDeath = true,
                             TransitionDelay = 2
@@ -758,9 +787,13 @@ namespace PantheonOfPharloom
                                 PlayerData.instance.encounteredSpinner = true;
                                 PlayerData.instance.bellShrineBellhart = false;
                                 // The bell shrine sequence counter is reset to 0 together with the
-                                // bool above, so the shrine runs its sequence from the start.
+                                // bool above, so the shrine runs its sequence from the start; OnExit
+                                // puts the counter back.
                                 if (SceneData.instance.persistentInts.scenes.TryGetValue("Belltown_Shrine", out var map) && map.TryGetValue("Bellshrine Sequence Bellhart", out var data))
+                                {
+                                    CacheStack<int>.Cache(data.Value);
                                     data.Value = 0;
+                                }
                             },
                             AfterEnter = () => {
                                 string boss_path = "Black Thread States Thread Only Variant/Normal World/Boss Scene/Spinner Boss";
@@ -773,7 +806,10 @@ namespace PantheonOfPharloom
                                 // restore player to original positon, but there's a chance they won't be in the same position as they died
                                 GameManager.instance.StartCoroutine(HeroController.instance.Respawn(HeroController.instance.transform));
                             },
-                            OnExit = () => { },
+                            OnExit = () => {
+                                if (SceneData.instance.persistentInts.scenes.TryGetValue("Belltown_Shrine", out var map) && map.TryGetValue("Bellshrine Sequence Bellhart", out var data))
+                                    data.Value = CacheStack<int>.Get();
+                            },
                             BossPathFromRoot = new string[]{ "Black Thread States Thread Only Variant/Normal World/Boss Scene/Spinner Boss" },
                             TransitionDelay = 0,
                             CustomSpawnPoint = new Vector2(49, 28),
@@ -1088,10 +1124,15 @@ namespace PantheonOfPharloom
                                 PlayerData.instance.blackThreadWorld = true;
                                 // patch persistentbool so he doesnt spawn in
                                 if (SceneData.instance.persistentBools.scenes.TryGetValue("Crawl_10", out var map) && map.TryGetValue("Blue Assistant", out var data))
+                                {
+                                    CacheStack<bool>.Cache(data.Value);
                                     data.Value = false;
+                                }
                             },
                             OnExit = () => {
                                 CacheUtils.Restore(); // probably will never matter bc of scene transition
+                                if (SceneData.instance.persistentBools.scenes.TryGetValue("Crawl_10", out var map) && map.TryGetValue("Blue Assistant", out var data))
+                                    data.Value = CacheStack<bool>.Get();
                             },
                             TransitionDelay = 3,
                             CustomSpawnPoint = new Vector2(32, 8),

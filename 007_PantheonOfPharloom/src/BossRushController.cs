@@ -64,7 +64,7 @@ public class BossRushController : MonoBehaviour
     }; // not bool vars that might break things so not patched back
 
     /// <summary>
-    /// Every PlayerData field not excluded is cached, then set false, except names starting with
+    /// Every PlayerData bool field not excluded is cached, then set false, except names starting with
     /// "encountered", which are set true. RestorePlayerData puts the cached values back.
     /// </summary>
     private static void PatchPlayerData()
@@ -72,7 +72,7 @@ public class BossRushController : MonoBehaviour
         _playerDataBools = new Dictionary<string, bool>();
         // we undo it all on the transition back
         var names = typeof(PlayerData).GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic)
-            .Select(x => x.Name).Where(x => !_excludeList.Contains(x)).ToArray();
+            .Where(x => x.FieldType == typeof(bool)).Select(x => x.Name).Where(x => !_excludeList.Contains(x)).ToArray();
 
         CacheUtils.CachePlayerDataBools(names);
         // The two visited flags are skipped here but still passed to the cache above, so they keep
@@ -96,6 +96,7 @@ public class BossRushController : MonoBehaviour
 
     private UserState _userState;
     private readonly bool _debug;
+    private Action _pendingEncounterLoad;
 
     /// <summary>
     /// Runs on GameManager once the respawn scene has finished loading; the last encounter's
@@ -176,8 +177,10 @@ public class BossRushController : MonoBehaviour
             RestoreSpawnScene();
 
         CurrentEncounter.OnExit?.Invoke();
-        // Removes the encounter-load handler so it cannot fire for the respawn scene.
-        GameManager.instance.OnFinishedEnteringScene -= OnNewEncounterLoad; // hacky - otherwise we get an error, because the scene doesn't match? just unsubscribe.
+        // Stops a pending transition to the next encounter and removes its encounter-load handler,
+        // so neither fires for the respawn scene.
+        StopAllCoroutines();
+        GameManager.instance.OnFinishedEnteringScene -= _pendingEncounterLoad;
         GameManager.instance.OnFinishedEnteringScene += Once;
     }
 
@@ -451,6 +454,7 @@ public class BossRushController : MonoBehaviour
 
         }
 
+        _pendingEncounterLoad = Once;
         GameManager.instance.OnFinishedEnteringScene += Once;
     }
     
@@ -509,7 +513,7 @@ public class BossRushController : MonoBehaviour
         {
             RestorePlayerData();
             HeroController.instance.OnDeath -= OnHornetDeath;
-            GameManager.instance.OnFinishedEnteringScene -= OnNewEncounterLoad;
+            GameManager.instance.OnFinishedEnteringScene -= _pendingEncounterLoad;
         }
     }
 }

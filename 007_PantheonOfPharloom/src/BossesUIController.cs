@@ -234,7 +234,6 @@ public class BossesUIController : MonoBehaviour
     private IEnumerator TransitionToChallenge(BossInfo info, int encounter, ChallengeMode mode)
     {
         yield return new WaitForEndOfFrame();
-        // Undamaged has no case, so picking it starts no sequence.
         switch (mode)
         {
             case ChallengeMode.Normal:
@@ -375,7 +374,9 @@ public class BossesUIController : MonoBehaviour
         // Deactivated so this template does not show on its own; the copies made from it are what
         // is displayed.
         actionPrompt.SetActive(false);      // they expect this not to be active at a particular time, ignore that
-        GameObject horizontal = UnityEngine.Object.Instantiate(CreateHorizontalButtonGroup("Help Buttons"), actionPrompt.transform.position, Quaternion.identity, transform);
+        GameObject group = CreateHorizontalButtonGroup("Help Buttons");
+        GameObject horizontal = UnityEngine.Object.Instantiate(group, actionPrompt.transform.position, Quaternion.identity, transform);
+        Destroy(group);
 
         // build new UI
         _fightButton = CreateUiButton(actionPrompt, horizontal, Platform.MenuActions.Confirm, "Fight");

@@ -69,9 +69,15 @@ internal class ChangeToolsAction : ToggleAction
             spawned.transform.position += new Vector3(0, 3, 0);
             this._desc_go = spawned;
         }
-        // The selection handler does not check for null, unlike the deselect handler below, so
-        // _desc_go must be set by then.
-        _inventoryItemCollectable.OnSelected += (_) => _desc_go.SetActive(true);
+        // Like the deselect handler below, the selection handler skips a description not found here.
+        _inventoryItemCollectable.OnSelected += (_) =>
+        {
+            var desc = _desc_go;
+            if (desc != null)
+            {
+                desc.SetActive(true);
+            }
+        };
         _inventoryItemCollectable.OnDeselected += (_) =>
         {
             var desc = _desc_go;

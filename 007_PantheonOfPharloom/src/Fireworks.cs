@@ -18,17 +18,19 @@ public class Fireworks : MonoBehaviour
         }
 
         go.transform.position = position;
+        // Inactive until Size and Color are set, so Awake, which runs on activation, uses them.
+        go.SetActive(false);
         var comp = go.AddComponent<Fireworks>();
         // Clamped so a zero or negative size still gives positive speeds, sizes, radius and burst
         // counts.
         comp.Size = Mathf.Max(0.01f, size);
         comp.Color = color;
+        go.SetActive(true);
         return go;
     }
 
     /// <summary>
-    /// Awake runs inside AddComponent, before CreateFirework assigns Size and Color, so everything
-    /// here uses the field defaults (size 1, white); Start reapplies only the color.
+    /// Awake runs once CreateFirework activates the object, after it has assigned Size and Color.
     /// </summary>
     void Awake()
     {
@@ -63,12 +65,14 @@ public class Fireworks : MonoBehaviour
         shape.shapeType = ParticleSystemShapeType.Sphere;
         shape.radius = 0.1f * this.Size;
 
-        _ = ps.colorOverLifetime;
+        var colorOverLifetime = ps.colorOverLifetime;
+        colorOverLifetime.enabled = true;
         var gradient = new Gradient();
         gradient.SetKeys(
             new[] { new GradientColorKey(this.Color, 0f), new GradientColorKey(this.Color, 1f) },
             new[] { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(0f, 1f) }
         );
+        colorOverLifetime.color = gradient;
 
         _ = ps.trails;
 

@@ -10,6 +10,11 @@ internal class LostLaceDeadNotification : BossEncounterCompleteNotification
     {
         var o = GameObject.Find("Boss Control/Superjump Sequence");
         PlayMakerFSM fsm = o != null ? FSMUtility.LocateMyFSM(o, "Control") : null;
+        if (fsm == null)
+        {
+            PopLogger.LogError("could not find lost lace superjump control");
+            return;
+        }
 
         FsmUtil.InsertMethod(FsmUtil.CreateState(fsm, "Custom Boss Dead"), 0, BossDead);
         FsmState state = FsmUtil.GetState(fsm, "Crash");

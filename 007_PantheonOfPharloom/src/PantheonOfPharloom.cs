@@ -173,10 +173,12 @@ namespace PantheonOfPharloom
         })]
         internal static class Patch_SaveGame
         {
-            // Every save is skipped. The callback is still told the save succeeded, so callers
-            // waiting on it don't stall.
+            // Saves are skipped while a boss rush runs, as PlayerData is patched then. The callback
+            // is still told the save succeeded, so callers waiting on it don't stall.
             private static bool Prefix(GameManager __instance, int saveSlot, Action<bool> ogCallback, bool withAutoSave, AutoSaveName autoSaveName)
             {
+                if (BossRushController.Instance == null || !BossRushController.Instance.IsActive)
+                    return true;
                 if (ogCallback != null)
                     ogCallback(true);
 

@@ -61,8 +61,8 @@ namespace PantheonOfPharloom
         {
             if (Buttons.Count == 0) return;
 
-            int start = SelectedIndex;
-            int next = (SelectedIndex + 1) % Buttons.Count;
+            int start = SelectedIndex < 0 ? Buttons.Count - 1 : SelectedIndex;
+            int next = (start + 1) % Buttons.Count;
 
             // Inactive buttons are skipped, wrapping around the list. If no other button is
             // active, the selection stays where it was.
@@ -71,7 +71,7 @@ namespace PantheonOfPharloom
                 next = (next + 1) % Buttons.Count;
             }
 
-            if (next != start)
+            if (next != SelectedIndex && Buttons[next].activeInHierarchy)
                 Select(next);
         }
 
@@ -79,15 +79,15 @@ namespace PantheonOfPharloom
         {
             if (Buttons.Count == 0) return;
 
-            int start = SelectedIndex;
-            int previous = (SelectedIndex - 1 + Buttons.Count) % Buttons.Count;
+            int start = SelectedIndex < 0 ? 0 : SelectedIndex;
+            int previous = (start - 1 + Buttons.Count) % Buttons.Count;
 
             while (previous != start && !Buttons[previous].activeInHierarchy)
             {
                 previous = (previous - 1 + Buttons.Count) % Buttons.Count;
             }
 
-            if (previous != start)
+            if (previous != SelectedIndex && Buttons[previous].activeInHierarchy)
                 Select(previous);
         }
     }

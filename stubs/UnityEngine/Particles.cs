@@ -89,7 +89,11 @@ namespace UnityEngine
         {
             public Color color { get; set; }
 
+            public Gradient gradient { get; set; }
+
             public static implicit operator MinMaxGradient(Color color) => new() { color = color };
+
+            public static implicit operator MinMaxGradient(Gradient gradient) => new() { gradient = gradient };
         }
 
         public struct Burst
@@ -147,6 +151,9 @@ namespace UnityEngine
 
         public class ColorOverLifetimeModule
         {
+            public bool enabled { get; set; }
+
+            public MinMaxGradient color { get; set; }
         }
 
         public class TrailModule

@@ -110,9 +110,9 @@ public class PantheonBindingsTests
         var pane = new GameObject("BossRush").AddComponent<InventoryItemCollectableManager>();
         Child(pane.transform, "Description Pane");
         var toolsGo = new GameObject("Toggle Tools") { transform = { parent = pane.transform } };
-        toolsGo.AddComponent<InventoryItemCollectable>();
-        toolsGo.AddComponent<InventoryItemExtraDescription>().extraDescPrefab = new GameObject("Extra Desc");
+        var toolsItem = toolsGo.AddComponent<InventoryItemCollectable>();
         var tools = Item("ChangeToolsAction", toolsGo);
+        toolsGo.AddComponent<InventoryItemExtraDescription>().extraDescPrefab = new GameObject("Extra Desc");
         var curse = Item("SetCursedAction");
         var curseIcon = Child(curse.transform, "Group/Parent/Icon/mandrake_icon(Clone)").gameObject.AddComponent<SpriteRenderer>();
         Engine.Frame();
@@ -130,6 +130,7 @@ public class PantheonBindingsTests
         Assert.Equal([(4, 1), (0, 1)], nails.ToArray());
         Assert.True(nail.displayStates[0].DisplayObject.activeSelf);
 
+        pane.SetSelected(toolsItem);
         pd.ToolKitUpgrades = 3;
         var kits = Enumerable.Range(0, 2).Select(_ => { Run(tools); return pd.ToolKitUpgrades; });
         Assert.Equal([4, 0], kits.ToArray());

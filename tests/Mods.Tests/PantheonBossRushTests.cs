@@ -116,6 +116,14 @@ public class PantheonBossRushTests
         Run(action, "Toggle");
     }
 
+    /// <summary>The Bosses pane's controller, whose challenges start as its Fight button starts them (the pane is hidden).</summary>
+    private static BossesUIController BossesPane()
+    {
+        var ui = new GameObject("Bosses");
+        ui.SetActive(false);
+        return ui.AddComponent<BossesUIController>();
+    }
+
     /// <summary>Back at the bench as before the rush: scene, place, respawn point, flags and items.</summary>
     private void AssertBackAtBench()
     {
@@ -135,6 +143,7 @@ public class PantheonBossRushTests
         StartAct1(false);
 
         Assert.Equal((false, true, true), (_data.defeatedLastJudge, _data.encounteredBellBeast, _data.hasDash));
+        Assert.DoesNotContain("geo", BossRushController._playerDataBools.Keys);
         Engine.Run(2f);
         Assert.Equal("Belltown_Room_Spare", Scene);
         Assert.True(_data.BelltownFurnishingDesk);
@@ -160,6 +169,7 @@ public class PantheonBossRushTests
         Engine.Run(4f);
         AssertBackAtBench();
         Assert.Equal((false, true, false), (_data.encounteredBellBeast, _data.hasDash, _data.BelltownFurnishingDesk));
+        Assert.Equal(16f, Fireworks.CreateFirework(Vector3.zero, 2f, Color.red).GetComponent<ParticleSystem>().main.startSpeed.constantMax);
     }
 
     [Fact]
@@ -186,22 +196,43 @@ public class PantheonBossRushTests
     }
 
     [Fact]
+    public void ADeathWhileTheNextEncounterIsPendingEndsTheRush()
+    {
+        Start("Savage Beastfly", "Moss Mother");
+        StartAct1(false);
+        Engine.Run(2f);
+        Assert.Equal("Ant_19", Scene);
+        Boss().Hit(new HitInstance { DamageDealt = 1000 });
+        Engine.Run(1f);
+        Hit(5);
+        Engine.Run(10f);
+        AssertBackAtBench();
+        GameManager.instance.BeginSceneTransition(new GameManager.SceneLoadInfo { SceneName = "Tut_03", EntryGateName = "left1" });
+        Engine.Run(1f);
+        Assert.Equal(("Tut_03", 100), (Scene, Boss().hp));
+        Assert.DoesNotContain("[Error", TestGame.Log);
+    }
+
+    [Fact]
     public void ChallengeModesHoldOnlyDuringTheFight()
     {
         Start();
-        var ui = new GameObject("Bosses");
-        ui.SetActive(false);
-        var bosses = ui.AddComponent<BossesUIController>();
+        var bosses = BossesPane();
         var beastfly = BossRegistry.BossInfoByName["Bone Flyer Giant"];
+        _data.QuestCompletionData.SetData("Beastfly Hunt", QuestCompletionData.Completed);
 
         Run(bosses, "TransitionToChallenge", beastfly, 1, ChallengeMode.DoubleDamage);
         Engine.Run(2f);
         Assert.Equal("Bone_East_08", Scene);
+        bool? saved = null;
+        GameManager.instance.SaveGame(0, ok => saved = ok);
+        Assert.Equal((true, 0), (saved, GameManager.instance.savesWritten));
         Hit(1);
         Assert.Equal(3, _data.health);
         Boss().Hit(new HitInstance { DamageDealt = 1000 });
         Engine.Run(9f);
         AssertBackAtBench();
+        Assert.True(_data.QuestCompletionData.GetData("Beastfly Hunt").IsCompleted);
         Hit(1);
         Assert.Equal(4, _data.health);
 
@@ -215,5 +246,26 @@ public class PantheonBossRushTests
         AssertBackAtBench();
         Hit(1);
         Assert.Equal(4, _data.health);
+    }
+
+    [Fact]
+    public void RefightsPutBackTheSavedStateTheyChange()
+    {
+        Start();
+        var bosses = BossesPane();
+        var judge = SceneData.instance.persistentBools.scenes["Coral_Judge_Arena"] = new() { ["Last Judge"] = new() { Value = true } };
+        var shrine = SceneData.instance.persistentInts.scenes["Belltown_Shrine"] = new() { ["Bellshrine Sequence Bellhart"] = new() { Value = 3 } };
+        _data.QuestCompletionData.SetData("Pinstress Battle", QuestCompletionData.Completed);
+
+        foreach (var (boss, scene) in new[] { ("Last Judge", "Coral_Judge_Arena"), ("Spinner Boss", "Belltown_Shrine"), ("Pinstress Boss", "Peak_07") })
+        {
+            Run(bosses, "TransitionToChallenge", BossRegistry.BossInfoByName[boss], 0, ChallengeMode.Normal);
+            Engine.Run(2f);
+            Assert.Equal(scene, Scene);
+            Hit(5);
+            Engine.Run(3f);
+            Assert.Equal("Bench_Room", Scene);
+        }
+        Assert.Equal((true, 3, true), (judge["Last Judge"].Value, shrine["Bellshrine Sequence Bellhart"].Value, _data.QuestCompletionData.GetData("Pinstress Battle").IsCompleted));
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using HutongGames.PlayMaker;
 using PantheonOfPharloom;
 using TeamCherry.Localization;
@@ -17,7 +18,7 @@ public class PantheonPanesTests
     private const string Inventory = "_GameCameras/HudCamera/In-game/Inventory";
 
     [Fact]
-    public void SavingIsSkippedAndHackyTextPassesThrough()
+    public void SavingOutsideARushIsWrittenAndHackyTextPassesThrough()
     {
         TestGame.Start();
         var manager = new GameObject("_GameManager").AddComponent<GameManager>();
@@ -27,7 +28,7 @@ public class PantheonPanesTests
 
         Assert.DoesNotContain("[Error", TestGame.Log);
         Assert.True(saved);
-        Assert.Equal(0, manager.savesWritten);
+        Assert.Equal(1, manager.savesWritten);
         Assert.Equal("Boss Rush", Language.Get("Hacky", "Boss Rush"));
         Assert.True(Language.Has("Hacky", "Boss Rush"));
         Assert.Equal("OK", Language.Get("Ok", "Menu"));
@@ -122,6 +123,26 @@ public class PantheonPanesTests
         Assert.False(bosses.activeSelf);
         Assert.Equal("Boss Rush", name.text);
         Assert.DoesNotContain("[Error", TestGame.Log);
+    }
+
+    [Fact]
+    public void TheChallengeButtonListSkipsInactiveButtonsAndStopsWhenNoneIsActive()
+    {
+        TestGame.Start();
+        var list = new GameObject("Challenge Buttons").AddComponent<SelectableButtonList>();
+        list.InventoryCursor = new GameObject("Cursor").AddComponent<InventoryCursor>();
+        list.Buttons = Enumerable.Range(0, 3).Select(i => new GameObject("Challenge Button " + i)).ToList();
+        list.Buttons.ForEach(x => x.SetActive(false));
+
+        Assert.True(Task.Run(list.Next).Wait(1000));
+        Assert.True(Task.Run(list.Previous).Wait(1000));
+        Assert.Equal(-1, list.SelectedIndex);
+        list.Buttons.ForEach(x => x.SetActive(true));
+        list.Previous();
+        Assert.Equal(2, list.SelectedIndex);
+        list.Buttons[0].SetActive(false);
+        list.Next();
+        Assert.Equal((1, list.Buttons[1].transform), (list.SelectedIndex, list.InventoryCursor.currentTarget));
     }
 
     private static EnemyJournalRecord Record(string name)
