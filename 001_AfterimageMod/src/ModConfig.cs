@@ -69,9 +69,16 @@ public class ModConfig
 
         // Colours are parsed once at construction; later edits to the string entries are not
         // picked up here.
-        ColorUtility.TryParseHtmlString(_beginColor.Value, out BeginColor);
-        // If parsing fails the out colour is left at Unity's default clear black, making
-        // afterimages invisible.
-        ColorUtility.TryParseHtmlString(_endColor.Value, out EndColor);
+        // A colour that fails to parse is logged and its default is used.
+        if (!ColorUtility.TryParseHtmlString(_beginColor.Value, out BeginColor))
+        {
+            Plugin.GlobalLogger.LogWarning($"beginColor '{_beginColor.Value}' is not a colour, the default is used");
+            BeginColor = DefaultBeginColor;
+        }
+        if (!ColorUtility.TryParseHtmlString(_endColor.Value, out EndColor))
+        {
+            Plugin.GlobalLogger.LogWarning($"endColor '{_endColor.Value}' is not a colour, the default is used");
+            EndColor = DefaultEndColor;
+        }
     }
 }
