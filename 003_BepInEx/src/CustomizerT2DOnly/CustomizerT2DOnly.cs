@@ -81,15 +81,20 @@ namespace CustomizerT2DOnly
             // Subscribe for atlas creation
             SpriteAtlasManager.atlasRegistered += OnAtlasRegisteredHandler;
             SceneManager.sceneLoaded += OnSceneLoaded;
+            // After a disable the background watcher starts again; the first time, Start starts it
+            // once the keys are built.
+            if (_keys != null && _keys.Count > 0 && _adaptiveRoutine == null)
+                _adaptiveRoutine = StartCoroutine(AdaptiveWatcher());
         }
         
         void OnDisable()
         {
             SceneManager.sceneLoaded -= OnSceneLoaded;
-            // A stopped coroutine keeps its field non-null. StartGameplayWatch and Start use these
-            // fields to decide whether to restart.
+            // A stopped watch keeps its field non-null, which StartGameplayWatch handles. The
+            // watcher's field is cleared so that OnEnable starts it again.
             if (_watchRoutine != null) StopCoroutine(_watchRoutine);
             if (_adaptiveRoutine != null) StopCoroutine(_adaptiveRoutine);
+            _adaptiveRoutine = null;
             // Unsubscribe to avoid leaks/dupes on re-enable
             SpriteAtlasManager.atlasRegistered -= OnAtlasRegisteredHandler;
             // Only this plugin's own patches are removed.
