@@ -69,16 +69,18 @@ public class ModConfig
 
         // Colours are parsed once at construction; later edits to the string entries are not
         // picked up here.
-        // A colour that fails to parse is logged and its default is used.
-        if (!ColorUtility.TryParseHtmlString(_beginColor.Value, out BeginColor))
-        {
-            Plugin.GlobalLogger.LogWarning($"beginColor '{_beginColor.Value}' is not a colour, the default is used");
-            BeginColor = DefaultBeginColor;
-        }
-        if (!ColorUtility.TryParseHtmlString(_endColor.Value, out EndColor))
-        {
-            Plugin.GlobalLogger.LogWarning($"endColor '{_endColor.Value}' is not a colour, the default is used");
-            EndColor = DefaultEndColor;
-        }
+        BeginColor = ParseColor(_beginColor, DefaultBeginColor);
+        EndColor = ParseColor(_endColor, DefaultEndColor);
+    }
+
+    /// <summary>
+    /// A colour that fails to parse is logged and the default is used.
+    /// </summary>
+    private static Color ParseColor(ConfigEntry<string> entry, Color fallback)
+    {
+        if (ColorUtility.TryParseHtmlString(entry.Value, out var color))
+            return color;
+        Plugin.GlobalLogger.LogWarning($"{entry.Definition.Key} '{entry.Value}' is not a colour, the default is used");
+        return fallback;
     }
 }
