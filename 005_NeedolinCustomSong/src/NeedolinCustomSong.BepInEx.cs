@@ -16,7 +16,7 @@ public partial class NeedolinCustomSongPlugin : BaseUnityPlugin
 
     // --- State & Configuration ---
     public static NeedolinCustomSongPlugin? Instance;
-    internal static new ManualLogSource Log = null!; // initialized by BepInEx
+    internal static ManualLogSource Log = null!; // initialized by BepInEx
     private const string AUDIO_FOLDER_NAME = "NeedolinCustomSong";
     /// <summary>
     /// Clips are read from a folder named after the plugin inside the BepInEx plugins directory.

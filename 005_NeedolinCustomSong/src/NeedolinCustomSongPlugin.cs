@@ -182,7 +182,8 @@ public partial class NeedolinCustomSongPlugin : BaseUnityPlugin
             // Patch 1: HeroPerformanceRegion.SetIsPerforming (Background Music)
             var setIsPerformingOriginal = AccessTools.Method(typeof(HeroPerformanceRegion), nameof(HeroPerformanceRegion.SetIsPerforming), new[] { typeof(bool) });
             // Reference the nested static class patch
-            var setIsPerformingPrefix = typeof(Patches.SetIsPerformingPatch).GetMethod(nameof(Patches.SetIsPerformingPatch.Prefix), BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);            if (setIsPerformingOriginal == null)
+            var setIsPerformingPrefix = typeof(Patches.SetIsPerformingPatch).GetMethod(nameof(Patches.SetIsPerformingPatch.Prefix), BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            if (setIsPerformingOriginal == null)
             {
                 // An early return here skips the remaining patches as well, so later patches
                 // depend on earlier lookups succeeding.
@@ -281,9 +282,9 @@ public partial class NeedolinCustomSongPlugin : BaseUnityPlugin
 
     // Keeps all user-facing logic for finding and rotating the main clip.
     // Part of the plugin body containing user-facing methods (rotation, getters).
-    // --- CongifgFile "ClipName" Getters ---
+    // --- Clip path getters ---
     // Expose the path for the 'up' sound clip
-    internal static string? ConfigCustomClipUpPath
+    internal static string? CustomClipUpPath
     {
         get
         {
@@ -292,7 +293,7 @@ public partial class NeedolinCustomSongPlugin : BaseUnityPlugin
     }
 
     // Expose the path for the 'down' sound clip
-    internal static string? ConfigCustomClipDownPath
+    internal static string? CustomClipDownPath
     {
         get
         {
@@ -301,7 +302,7 @@ public partial class NeedolinCustomSongPlugin : BaseUnityPlugin
     }
 
     // Expose the path for the background music clip
-    internal static string? ConfigCustomBackgroundClipPath
+    internal static string? CustomBackgroundClipPath
     {
         get
         {

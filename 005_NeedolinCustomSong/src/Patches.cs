@@ -65,7 +65,7 @@ internal static class Patches
             // "needolin_alt_melodies_deep" -> replaced by the custom "down" clip
             var currentName = __instance.State.Name;  // "Needolin Mem In" or "Needolin FT In" in defaults (so harmfree)
 
-            var patchedClip = NeedolinCustomSongPlugin.ConfigCustomClipUpPath;
+            var patchedClip = NeedolinCustomSongPlugin.CustomClipUpPath;
             var bellBeast = "needolin_bell_beast_v2";
             // Both the state name and the clip name must match, so the same clip used in other
             // states is left alone.
@@ -78,7 +78,7 @@ internal static class Patches
 
             // Checked against the original clip name, so the down swap is unaffected by the up
             // swap above.
-            patchedClip = NeedolinCustomSongPlugin.ConfigCustomClipDownPath;
+            patchedClip = NeedolinCustomSongPlugin.CustomClipDownPath;
             var memOrnamental = "needolin_alt_melodies_deep";
             if (currentName == "Needolin Mem In" && newClip.name == memOrnamental && !string.IsNullOrEmpty(patchedClip))
             {
@@ -97,7 +97,7 @@ internal static class Patches
     {
         internal static void Prefix(HeroPerformanceRegion __instance, bool __0)
         {
-            var patchedClip = NeedolinCustomSongPlugin.ConfigCustomBackgroundClipPath; // needolin_background
+            var patchedClip = NeedolinCustomSongPlugin.CustomBackgroundClipPath; // needolin_background
 
             // Missing config or clips return before any reflection, so the game's layer plays as
             // normal.
