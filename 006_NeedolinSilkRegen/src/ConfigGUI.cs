@@ -73,7 +73,7 @@ namespace NeedolinSilkRegen
             // The layout is drawn in logical units scaled to screen height. A 1080-pixel-tall
             // screen gives 1080 / 1080 * 2.4 = 2.4, and a 720-pixel screen gives 1.6.
             float scale = (Screen.height / NativeHeight) * 2.4f;
-            GUI.matrix = Matrix4x4.TRS(new Vector3(0, 0, 0), Quaternion.identity, new Vector3(scale, scale, 1f));
+            GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(scale, scale, 1f));
 
             // The id comes from the type's hash, so every frame addresses the same window. The
             // zero width and height in the starting rect let GUILayout size the window to its

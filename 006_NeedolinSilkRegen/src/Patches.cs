@@ -12,7 +12,7 @@ namespace NeedolinSilkRegen
     /// </summary>
     internal static class Patches
     {
-        private static (object?, int) LastTakeSilkV2 = (null, 0);
+        private static (object? Action, int Amount) LastTakeSilkV2 = (null, 0);
 
         internal static void Patch_TakeSilkV2_OnEnter_Prefix(TakeSilkV2 __instance)
         {
@@ -28,16 +28,16 @@ namespace NeedolinSilkRegen
 
             // Records the action's own Amount the first time an instance is seen, because the
             // lines below overwrite it on every entry. Only the most recent instance is tracked.
-            if (LastTakeSilkV2.Item1 != __instance)
+            if (LastTakeSilkV2.Action != __instance)
             {
-                LastTakeSilkV2.Item1 = __instance;
-                LastTakeSilkV2.Item2 = __instance.Amount.Value;
+                LastTakeSilkV2.Action = __instance;
+                LastTakeSilkV2.Amount = __instance.Amount.Value;
             }
 
             if (NeedolinSilkRegenPlugin.RequireSpiderStrings.Value && !GlobalSettings.Gameplay.MusicianCharmTool.IsEquipped)
             {
                 // Puts back the recorded amount so the normal drain applies without the tool.
-                __instance.Amount.Value = LastTakeSilkV2.Item2;
+                __instance.Amount.Value = LastTakeSilkV2.Amount;
                 return;
             }
 
