@@ -16,7 +16,7 @@ namespace Silksong
     [BepInPlugin("silksong.mod.RebirthAnywhere", "RebirthAnywhere", "1.0.7")]
     public class RebirthAnywhere : BaseUnityPlugin
     {
-        internal static new ManualLogSource Log;
+        internal static ManualLogSource Log;
 
         private static ConfigEntry<bool> IsModFeatureEnabled;
 
@@ -26,7 +26,7 @@ namespace Silksong
 
         private static Dictionary<string, GameObject> CustomSpawnPoints = [];
 
-        private const BindingFlags BindingFlags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public;
+        private const BindingFlags InstanceBindingFlags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public;
         const BindingFlags HookBindingFlags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
 
         private void Awake()
@@ -44,7 +44,7 @@ namespace Silksong
             harmony.CreateClassProcessor(typeof(RebirthAnywhere)).Patch();
             // The prefix and postfix are looked up by name as private static methods, so renaming
             // either one or changing its access makes GetMethod return null for that hook.
-            Hook.Patch(typeof(HeroController).GetMethod(nameof(HeroController.Respawn), RebirthAnywhere.BindingFlags),
+            Hook.Patch(typeof(HeroController).GetMethod(nameof(HeroController.Respawn), InstanceBindingFlags),
                 typeof(RebirthAnywhere).GetMethod("HeroController_Respawn_Prefix", HookBindingFlags),
                 typeof(RebirthAnywhere).GetMethod("HeroController_Respawn_Postfix", HookBindingFlags));
             // Runs once, one second after load; if no CircularFloatingWindow exists by then, the
@@ -349,7 +349,7 @@ namespace Silksong
         /// Holds the marker and its original customWakeUp between the Respawn prefix and postfix so
         /// the override lasts only one call.
         /// </summary>
-        private static (RespawnMarker, bool) _respawnMaker;
+        private static (RespawnMarker Marker, bool CustomWakeUp) _respawnMarker;
 
         private static void HeroController_Respawn_Prefix(HeroController self, Transform spawnPoint)
         {
@@ -367,23 +367,23 @@ namespace Silksong
             var marker = spawnPoint?.GetComponent<RespawnMarker>();
             if (marker)
             {
-                var at = CheckCustomWakeUp(marker);
+                var customWakeUp = CheckCustomWakeUp(marker);
                 // The original flag is saved before the next line overwrites it.
-                _respawnMaker = (marker, marker.customWakeUp);
-                Log.LogInfo($"Respawn marker set to {_respawnMaker.Item2}->{at}");
-                marker.customWakeUp = at;
+                _respawnMarker = (marker, marker.customWakeUp);
+                Log.LogInfo($"Respawn marker set to {_respawnMarker.CustomWakeUp}->{customWakeUp}");
+                marker.customWakeUp = customWakeUp;
             }
         }
 
         private static void HeroController_Respawn_Postfix()
         {
-            if (_respawnMaker.Item1)
+            if (_respawnMarker.Marker)
             {
-                Log.LogInfo($"Respawn marker reset to {_respawnMaker.Item2}");
-                _respawnMaker.Item1.customWakeUp = _respawnMaker.Item2;
+                Log.LogInfo($"Respawn marker reset to {_respawnMarker.CustomWakeUp}");
+                _respawnMarker.Marker.customWakeUp = _respawnMarker.CustomWakeUp;
                 // Clearing the reference makes the restore happen once, and a Respawn with no
                 // marker leaves nothing to restore.
-                _respawnMaker.Item1 = null;
+                _respawnMarker.Marker = null;
             }
         }
 
@@ -555,7 +555,7 @@ namespace Silksong
             }
 
             //3.创建重生点（RespawnMarker组件的Start方法中注册）
-            long tenSeconds = DateTime.Now.Ticks / 10000000 / 10;
+            long tenSeconds = DateTime.Now.Ticks / TimeSpan.TicksPerSecond / 10;
             string gateName = $"{gm.sceneName}|{tenSeconds}";
             if (!CreateRespawnMarker(true, hero.transform.position, gm.sceneName,
                     gateName, hero.cState.facingRight))
@@ -595,7 +595,7 @@ namespace Silksong
             // Toggle the config value
             IsModFeatureEnabled.Value = !IsModFeatureEnabled.Value;
             Log.LogInfo($"Mod is {(IsModFeatureEnabled.Value ? "enabled" : "disabled")}");
-            DisplayModMessage((string)new LocalisedString("MainMenu", IsModFeatureEnabled.Value ? "MOH_ON" : "MOH_OFF"));
+            DisplayModMessage(new LocalisedString("MainMenu", IsModFeatureEnabled.Value ? "MOH_ON" : "MOH_OFF"));
 
             // Give audio feedback
             var heroAudio = heroController.AudioCtrl;
