@@ -63,7 +63,7 @@ namespace SilksongZoom
     public class SilksongZoom : BaseUnityPlugin
     {
         public static SilksongZoom Instance;
-        internal static new BepInEx.Logging.ManualLogSource Log;
+        internal static BepInEx.Logging.ManualLogSource Log;
 
         internal static ConfigEntry<float> ConfigZoom;
         public tk2dCamera cam;
@@ -89,10 +89,10 @@ namespace SilksongZoom
                 // the camera is found.
                 if (Time.frameCount % 100 == 0)
                 {
-                    GameObject gm = GameObject.Find("tk2dCamera");
-                    if (gm != null)
+                    GameObject cameraObject = GameObject.Find("tk2dCamera");
+                    if (cameraObject != null)
                     {
-                        cam = gm.GetComponent<tk2dCamera>();
+                        cam = cameraObject.GetComponent<tk2dCamera>();
                         BlurCamera = GameObject.Find("BlurCamera")?.GetComponent<Camera>();
                         DarknessCamera = GameObject.Find("Darkness Camera")?.GetComponent<Camera>();
                         Log.LogInfo("Camera Found!");
