@@ -35,12 +35,12 @@ internal class Activator : MonoBehaviour
         bitmap.LoadImage(bytes);
 
 
-        var c = FindFirstObjectByType<CircularFloatingWindow>();
+        var floatingWindow = FindFirstObjectByType<CircularFloatingWindow>();
         // The Unity object comparison also catches a destroyed window, not just a null reference.
-        if (c == false) return;
+        if (floatingWindow == false) return;
             
         _setupButtons = true;
-        c.RegisterButton(new CircularButtonItem(
+        floatingWindow.RegisterButton(new CircularButtonItem(
             Sprite.Create(bitmap, new Rect(0, 0, bitmap.width, bitmap.height), new Vector2(0.5f, 0.5f)),
             "",
             Color.white,

@@ -39,7 +39,7 @@ public class BossEncounterCompleteNotification : MonoBehaviour, IEncounterComple
             return FindBossesAutomatic();
         }
 
-        return StringUtils.GetComponenFromPaths<HealthManager>(bossPaths);
+        return StringUtils.GetComponentFromPaths<HealthManager>(bossPaths);
     }
 
     protected void BossDead()

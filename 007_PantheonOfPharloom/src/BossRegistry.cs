@@ -72,7 +72,7 @@ namespace PantheonOfPharloom
                                 // The wave object is switched on by hand after load so the boss
                                 // under it, which BossPathFromRoot points to, is present.
                                 GameObject waves = GameObjectUtil.FindGameObjectFromScene("Black Thread States/Normal World/Battle Scene/Wave 1");
-                                if (waves != null && waves.gameObject is GameObject go) go.SetActive(true);
+                                if (waves != null) waves.SetActive(true);
                             },
                             OnExit = () => {
                                 PlayerData.instance.encounteredMossMother = true;
@@ -939,7 +939,7 @@ namespace PantheonOfPharloom
                             AfterExit = () => {
                                 // Slides the HUD back in and clears invincibility left on by the
                                 // fight.
-                                GameCameras.instance.hudCamera.transform.Find("In-game/Anchor TL/Hud Canvas Offset/Hud Canvas").gameObject.LocateMyFSM("Slide Out").SendEvent("IN");
+                                Bindings.HudCanvas.gameObject.LocateMyFSM("Slide Out").SendEvent("IN");
                                 PlayerData.instance.isInvincible = false;
                                 PopLogger.Log("did grandmother changes");
                             },

@@ -283,9 +283,7 @@ public class BossRushController : MonoBehaviour
         // The callback waits until the active scene matches the current encounter; earlier
         // scene-entry events are ignored and the handler stays subscribed.
         StartTransitionWithCallback(encounter.SceneInfo, _sequence.IsFirstInSequence ? 0f : _sequence.Previous().TransitionDelay, OnNewEncounterLoad, predicate: () => {
-            var desired = CurrentEncounter.SceneInfo.SceneName;
-            var active = UnityEngine.SceneManagement.SceneManager.GetActiveScene();
-            return desired == active.name;
+            return CurrentEncounter.SceneInfo.SceneName == UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
         });
     }
     
@@ -314,7 +312,7 @@ public class BossRushController : MonoBehaviour
     {
         GameManager.instance.SetTimeScale(1f);
         FSMUtility.LocateMyFSM(
-            GameCameras.instance.hudCamera.transform.Find("In-game/Anchor TL/Hud Canvas Offset/Hud Canvas").gameObject, "Slide Out")
+            Bindings.HudCanvas.gameObject, "Slide Out")
             .SendEvent("IN");
         EventRegister.SendEvent("SHOW HP");
     }

@@ -122,7 +122,6 @@ public class BossRushUIController : MonoBehaviour
             return;
         }
 
-        ToggleAction action = null;
         if(GameManager.instance.inputHandler.inputActions.Jump.WasPressed){
             if(Manager.CurrentSelected.TryGetComponent<ToggleAction>(out ToggleAction toggle)){
                 if(toggle.CloseUI){
@@ -135,7 +134,7 @@ public class BossRushUIController : MonoBehaviour
                 GameManager.instance.StartCoroutine(UIUpdateWrapper(toggle.Toggle()));
             }
         }else if(GameManager.instance.inputHandler.inputActions.Dash.WasPressed){
-            if(Manager.CurrentSelected.TryGetComponent<ToggleAction>(out action)){
+            if(Manager.CurrentSelected.TryGetComponent<ToggleAction>(out ToggleAction action)){
                 acceptInput = false;
                 GameManager.instance.StartCoroutine(UIUpdateWrapper(action.Extra()));
             }
@@ -246,16 +245,16 @@ public class BossRushUIController : MonoBehaviour
     }
 
     private void CreateHudBoundOverlay(){
-        Transform hudCanvas = GameCameras.instance.hudCamera.transform.Find("In-game/Anchor TL/Hud Canvas Offset/Hud Canvas");
+        Transform hudCanvas = Bindings.HudCanvas;
         GameObject healthObj = hudCanvas.Find("Health").gameObject;
         PopLogger.Log($"Found health {healthObj}");
         // Entries are null for health children that have no health_display FSM, so the loop skips
         // them.
         IEnumerable<PlayMakerFSM?> healthDisplays = Enumerable.Range(0, healthObj.transform.childCount).Select(i => FSMUtility.LocateMyFSM(healthObj.transform.GetChild(i).gameObject, "health_display"));
-        foreach(var fsm_ in healthDisplays){
-            if(fsm_ != null){
-                GameObject fsm = fsm_.gameObject;
-                GameObject overlay = CreateBoundOverlay(fsm.transform, 30, 2, "Over", 10, Color.red);
+        foreach(var healthDisplay in healthDisplays){
+            if(healthDisplay != null){
+                GameObject mask = healthDisplay.gameObject;
+                GameObject overlay = CreateBoundOverlay(mask.transform, 30, 2, "Over", 10, Color.red);
                 overlay.SetActive(false);
                 overlay.transform.SetScale2D(new Vector2(0.5f, 0.5f));
             }
@@ -263,10 +262,10 @@ public class BossRushUIController : MonoBehaviour
     }
 
     private GameObject CreateSkillSelectable(Transform parent){
-        GameObject container = new GameObject("Skill Selectable", typeof(InventorySeletableWithName));
+        GameObject container = new GameObject("Skill Selectable", typeof(InventorySelectableWithName));
         container.transform.parent = parent;
 
-        InventorySeletableWithName coll = container.GetComponent<InventorySeletableWithName>();
+        InventorySelectableWithName coll = container.GetComponent<InventorySelectableWithName>();
         coll.cursorGlow = Color.white;
         coll.name = "Skill";
         coll.displayName = "Skill";
@@ -275,8 +274,7 @@ public class BossRushUIController : MonoBehaviour
         SpriteRenderer rend = container.AddComponent<SpriteRenderer>();
         SetLayerRecursively(container, LayerMask.NameToLayer("UI"));
         rend.sortingLayerName = "Inventory";
-        Sprite needle = Resources.FindObjectsOfTypeAll<Sprite>().First(x => x.name == "S_needle_throw");
-        rend.sprite = needle;
+        rend.sprite = Resources.FindObjectsOfTypeAll<Sprite>().First(x => x.name == "S_needle_throw");
 
         BoxCollider2D col = container.AddComponent<BoxCollider2D>();
         // The collider is the sprite bounds plus half a unit on each axis, which gives the cursor
@@ -333,10 +331,10 @@ public class BossRushUIController : MonoBehaviour
         
 
         var BindTools = CreateCollectableItemStatesClone("Tool Pouch&Kit Inv", "Bind Tools and Skills", SilkPieces.transform.parent, "Tools and Skills", "Bind tools and skills", false);
-        var BindToolsPUI = BindTools.Item as CollectableItemStates;
+        var bindToolsStates = BindTools.Item as CollectableItemStates;
         // Clearing the test groups of state 1 means that state's condition always passes, whatever
         // the player owns.
-        BindToolsPUI.states[1].Test.TestGroups = Array.Empty<PlayerDataTest.TestGroup>();
+        bindToolsStates.states[1].Test.TestGroups = Array.Empty<PlayerDataTest.TestGroup>();
         BindTools.transform.position = SilkPieces.transform.position - new Vector3(0, 3, 0);
         BindTools.buttonPromptDisplay = null;
         BindTools.gameObject.SetActive(true);
@@ -346,16 +344,16 @@ public class BossRushUIController : MonoBehaviour
         CreateBoundOverlay(BindTools.transform, 30, 3.6f).transform.SetScale2D(new Vector2(0.5f, 0.5f));
         BindTools.gameObject.AddComponent<ToolsToggleAction>();
 
-        var origItemSelectable = BindTools.GetComponent<InventoryItemSelectableDirectional>();
-        var origItemSelectable2 = SilkPieces.GetComponent<InventoryItemSelectableDirectional>();
+        var bindToolsSelectable = BindTools.GetComponent<InventoryItemSelectableDirectional>();
+        var spoolPiecesSelectable = SilkPieces.GetComponent<InventoryItemSelectableDirectional>();
         
         // Selectables are indexed by direction. The copy takes the spool pieces' neighbours, then
         // both items are linked to each other at indices 0 and 1.
-        origItemSelectable.Selectables = origItemSelectable2.Selectables.Select(x => x).ToArray();
-        origItemSelectable.Selectables[0] = origItemSelectable2;
-        origItemSelectable2.Selectables[1] = origItemSelectable;
+        bindToolsSelectable.Selectables = spoolPiecesSelectable.Selectables.Select(x => x).ToArray();
+        bindToolsSelectable.Selectables[0] = spoolPiecesSelectable;
+        spoolPiecesSelectable.Selectables[1] = bindToolsSelectable;
         
-        InventoryItemSelectableDirectional HealthPieces = HeartPieces.GetComponent<InventoryItemSelectableDirectional>();
+        InventoryItemSelectableDirectional heartPiecesSelectable = HeartPieces.GetComponent<InventoryItemSelectableDirectional>();
 
 
         GameObject skillSelectable = CreateSkillSelectable(HeartPieces.transform.parent);
@@ -368,16 +366,16 @@ public class BossRushUIController : MonoBehaviour
         
         skillSelectable.transform.position = HeartPieces.transform.position - new Vector3(0, 3, 0);
         
-        InventorySeletableWithName skillSelectableComp = skillSelectable.GetComponent<InventorySeletableWithName>();
+        InventorySelectableWithName skillSelectableComp = skillSelectable.GetComponent<InventorySelectableWithName>();
         
         // Index 2 links the skill item to Needle and index 3 to the tools item. Indices 0 and 1
         // are linked to health and spool below.
         skillSelectableComp.Selectables[2] = Needle.GetComponent<InventoryItemSelectableDirectional>();
-        skillSelectableComp.Selectables[3] = origItemSelectable;
+        skillSelectableComp.Selectables[3] = bindToolsSelectable;
 
-        skillSelectableComp.Selectables[0] = HealthPieces;
-        HealthPieces.Selectables[1] = skillSelectableComp;
-        origItemSelectable.Selectables[2] = skillSelectableComp;
+        skillSelectableComp.Selectables[0] = heartPiecesSelectable;
+        heartPiecesSelectable.Selectables[1] = skillSelectableComp;
+        bindToolsSelectable.Selectables[2] = skillSelectableComp;
 
         // Maps each spool child's name to the PlayerData bool that its ability toggle flips.
         var abilityPairs = new Dictionary<string, string>{
@@ -413,23 +411,23 @@ public class BossRushUIController : MonoBehaviour
 
             PopLogger.Log("Found spool_group");
             foreach(var pair in abilityPairs){
-                string? name = pair.Key;
+                string childName = pair.Key;
                 string boolName = pair.Value;
-                Transform t = spoolGroup.transform.Find(name);
+                Transform t = spoolGroup.transform.Find(childName);
                 var abilityChild = t != null ? t.gameObject : null;
                 
 
                 if(abilityChild != null){
-                    if(name == "Eva Heal"){
+                    if(childName == "Eva Heal"){
                         Destroy(abilityChild);
                     }
                     abilityChild.SetActive(true);
 
                     PopLogger.Log($"Found {abilityChild}");
                     
-                    var a = abilityChild.AddComponent<AbilityToggleAction>();
-                    a.sprite = abilityChild.GetComponent<SpriteRenderer>();
-                    a.abilityBoolName = boolName;
+                    var toggle = abilityChild.AddComponent<AbilityToggleAction>();
+                    toggle.sprite = abilityChild.GetComponent<SpriteRenderer>();
+                    toggle.abilityBoolName = boolName;
 
                     AddPromptButtons(abilityChild, display, HeroActionButton.JUMP, "Toggle");
                 }
@@ -446,9 +444,9 @@ public class BossRushUIController : MonoBehaviour
             cloakBind.gameObject.AddComponent<ChangeCloakToggleAction>();
             AddPromptButtons(cloakBind.gameObject, display, HeroActionButton.JUMP, "Toggle");
 
-            const string BIND_NAME2 = "Toggle Tools";
+            const string TOGGLE_TOOLS_NAME = "Toggle Tools";
 
-            var toolBind = CreateCollectableItemStatesClone("Tool Pouch&Kit Inv", BIND_NAME2, spoolGroup.transform, display_name:null, description:null);
+            var toolBind = CreateCollectableItemStatesClone("Tool Pouch&Kit Inv", TOGGLE_TOOLS_NAME, spoolGroup.transform, display_name:null, description:null);
             
             toolBind.buttonPromptDisplay = null;
 
@@ -511,10 +509,9 @@ public class BossRushUIController : MonoBehaviour
 
     private void OnEnable(){
         // Cursor is null until Start has run. The first enable can come before Start.
-        var inventoryCursor = Cursor;
-        if (inventoryCursor != null)
+        if (Cursor != null)
         {
-            inventoryCursor.ResetClampedPos();
+            Cursor.ResetClampedPos();
         }
     }
 }

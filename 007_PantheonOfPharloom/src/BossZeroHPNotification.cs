@@ -10,7 +10,7 @@ namespace PantheonOfPharloom;
 /// </summary>
 public class BossZeroHPNotification: BossEncounterCompleteNotification{
     private HealthManager[] _bosses;
-    private bool _triggerd = false;
+    private bool _triggered = false;
 
     private void Start(){
         //by the time this function is called bosspath should have already been set
@@ -18,7 +18,7 @@ public class BossZeroHPNotification: BossEncounterCompleteNotification{
     }
 
     private void Update(){
-        if(_triggerd){
+        if(_triggered){
             return;
         }
 
@@ -35,7 +35,7 @@ public class BossZeroHPNotification: BossEncounterCompleteNotification{
         if (allZero)
         {
             // Latched so BossDead runs only once per encounter.
-            _triggerd = true;
+            _triggered = true;
             PopLogger.Log("Bosses reached zero hp....");
             BossDead();
         }

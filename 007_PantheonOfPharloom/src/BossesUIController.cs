@@ -202,15 +202,15 @@ public class BossesUIController : MonoBehaviour
         // logic to toggle difficulty with left & right
         else if (GameManager.instance.inputHandler.inputActions.Left.WasPressed)
         {
-            ToggleDiffculty(right: false);
+            ToggleDifficulty(right: false);
         }
         else if (GameManager.instance.inputHandler.inputActions.Right.WasPressed)
         {
-            ToggleDiffculty(right: true);
+            ToggleDifficulty(right: true);
         }
     }
 
-    private void ToggleDiffculty(bool right)
+    private void ToggleDifficulty(bool right)
     {
         if (_state != UIState.Challenge) return;
 
@@ -254,9 +254,8 @@ public class BossesUIController : MonoBehaviour
     }
 
     private void OnEnable() {
-        var cursor = Cursor;
-        if (cursor != null)
-            cursor.ResetClampedPos();
+        if (Cursor != null)
+            Cursor.ResetClampedPos();
     }
 
     private void OnDisable()
@@ -448,7 +447,7 @@ public class BossesUIController : MonoBehaviour
         }
         else
         {
-            button1.transform.Find(TEXT_PATH).gameObject.GetComponent<TextMeshPro>().SetText($"{item.DisplayName}" ?? "");
+            button1.transform.Find(TEXT_PATH).gameObject.GetComponent<TextMeshPro>().SetText(item.DisplayName ?? "");
             button1.SetActive(boss_is_unlocked);
             button2.SetActive(false);
         }

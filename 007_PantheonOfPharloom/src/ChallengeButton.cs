@@ -33,7 +33,7 @@ public class ChallengeButton : MonoBehaviour
         // SetMode runs before SetMaxComplete, so the counter gets its current value before its
         // maximum, and UpdateStates applies both.
         SetMode(ChallengeMode.Normal);
-        _counter.SetMaxComplete(3);
+        _counter.SetMaxComplete(MODES);
         _counter.SetCurrent(1);
         _counter.UpdateStates();
     }

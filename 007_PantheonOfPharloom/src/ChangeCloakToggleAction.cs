@@ -11,7 +11,7 @@ internal class ChangeCloakToggleAction : ToggleAction
     /// Order matters: the toggle moves to the next entry, so (false,false) -&gt; (true,false) -&gt;
     /// (true,true) -&gt; back to (false,false).
     /// </summary>
-    private readonly (bool, bool)[] _state = { (false, false), (true, false), (true, true) };
+    private readonly (bool, bool)[] _states = { (false, false), (true, false), (true, true) };
     private InventoryItemCollectable _inventoryItemCollectable;
 
     private (bool, bool) CurrentState => (PlayerData.instance.hasBrolly, PlayerData.instance.hasDoubleJump);
@@ -27,11 +27,11 @@ internal class ChangeCloakToggleAction : ToggleAction
     {
         // A combination not in the table, such as (false,true), gives -1, so the next state is
         // entry 0 and both flags are cleared.
-        int ix = System.Array.IndexOf(_state, CurrentState);
-        var val = _state[(ix + 1) % _state.Length];
+        int index = System.Array.IndexOf(_states, CurrentState);
+        var next = _states[(index + 1) % _states.Length];
 
-        PopLogger.Log($"{ix} -> {val}");
-        AssignNewState(val);
+        PopLogger.Log($"{index} -> {next}");
+        AssignNewState(next);
 
         yield return AnimationUtil.Shake(gameObject, 0.1f, new (0.3f, 0, 0));
 

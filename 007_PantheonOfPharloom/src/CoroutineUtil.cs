@@ -11,11 +11,11 @@ public static class CoroutineUtil
     /// </summary>
     public static void WaitAndExecute(float delay, System.Action action)
     {
-        IEnumerator mb()
+        IEnumerator WaitThenInvoke()
         {
             yield return new WaitForSeconds(delay);
             action?.Invoke();
         }
-        GameManager.instance.StartCoroutine(mb());
+        GameManager.instance.StartCoroutine(WaitThenInvoke());
     }
 }

@@ -40,13 +40,13 @@ public static class EncounterCompletionRegistry
         }
         else if (encounter.SpecialDeath)
         {
-            var cmp_ = root.AddComponent<BossZeroHPNotification>();
-            cmp_.bossPaths = encounter.BossPathFromRoot;
-            return cmp_;
+            var zeroHpNotification = root.AddComponent<BossZeroHPNotification>();
+            zeroHpNotification.bossPaths = encounter.BossPathFromRoot;
+            return zeroHpNotification;
         }
         // Default case: report the fight's end when the bosses at BossPathFromRoot die.
-        var cmp = root.AddComponent<BossDeathNotification>();
-        cmp.bossPaths = encounter.BossPathFromRoot;
-        return cmp;
+        var deathNotification = root.AddComponent<BossDeathNotification>();
+        deathNotification.bossPaths = encounter.BossPathFromRoot;
+        return deathNotification;
     }
 }

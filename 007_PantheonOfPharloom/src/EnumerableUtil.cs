@@ -34,9 +34,9 @@ public static class EnumerableUtil
 
     public static IEnumerable<T> Append<T>(this IEnumerable<T> source, T elem)
     {
-        foreach (T elem2 in source)
+        foreach (T item in source)
         {
-            yield return elem2;
+            yield return item;
         }        
         
         yield return elem;
@@ -49,13 +49,13 @@ public static class EnumerableUtil
     public static IEnumerable<T> Insert<T>(this IEnumerable<T> source, int index, T elem)
     {
         var i = 0;
-        foreach (T elem2 in source)
+        foreach (T item in source)
         {
             if (i == index)
             {
                 yield return elem;
             }
-            yield return elem2;
+            yield return item;
             i++;
         }
 
@@ -71,13 +71,13 @@ public static class EnumerableUtil
     /// </summary>
     public static Dictionary<TKey, TSource> ToDistinctDictionary<TSource, TKey>(this IEnumerable<TSource> source, Func<TSource, TKey> keySelector)
     {
-        return source.GroupBy((Func<TSource, TKey>)keySelector).Select((IGrouping<TKey, TSource> g) => g.First())
-            .ToDictionary(keySelector, (TSource x) => x);
+        return source.GroupBy(keySelector).Select(g => g.First())
+            .ToDictionary(keySelector, x => x);
     }
 
     public static Dictionary<TKey, TSource> ToDistinctDictionary<TSource, TKey>(this IEnumerable<TSource> source, Func<TSource, TKey> keySelector, IEqualityComparer<TKey> comparer)
     {
-        return source.GroupBy((Func<TSource, TKey>)keySelector, comparer).Select((IGrouping<TKey, TSource> g) => g.First())
-            .ToDictionary(keySelector, (TSource x) => x, comparer);
+        return source.GroupBy(keySelector, comparer).Select(g => g.First())
+            .ToDictionary(keySelector, x => x, comparer);
     }
 }

@@ -128,7 +128,6 @@ public class Fireworks : MonoBehaviour
             return fallback;
         }
 
-        Color parsed;
-        return ColorUtility.TryParseHtmlString(htmlColor, out parsed) ? parsed : fallback;
+        return ColorUtility.TryParseHtmlString(htmlColor, out Color parsed) ? parsed : fallback;
     }
 }

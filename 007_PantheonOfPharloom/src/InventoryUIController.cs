@@ -113,8 +113,7 @@ public class InventoryUIController : MonoBehaviour
     public void EnableUI()
     {
         PopLogger.Log("Enabled UI");
-        FSMUtility.LocateMyFSM(GameCameras.instance.hudCamera.transform
-            .Find("In-game/Anchor TL/Hud Canvas Offset/Hud Canvas").gameObject, "Slide Out").SendEvent("OUT");
+        FSMUtility.LocateMyFSM(Bindings.HudCanvas.gameObject, "Slide Out").SendEvent("OUT");
         EventRegister.SendEvent("INVENTORY OPENED");
         // Fades the border in over 0.2 seconds with a linear curve.
         Border.GetComponent<NestedFadeGroupBase>().FadeTo(1.0f,0.2f,AnimationCurve.Linear(0.0f, 0.0f, 1.0f, 1.0f));
@@ -130,8 +129,7 @@ public class InventoryUIController : MonoBehaviour
 
     public void DisableUI()
     {
-        FSMUtility.LocateMyFSM(GameCameras.instance.hudCamera.transform
-            .Find("In-game/Anchor TL/Hud Canvas Offset/Hud Canvas").gameObject, "Slide Out").SendEvent("IN");
+        FSMUtility.LocateMyFSM(Bindings.HudCanvas.gameObject, "Slide Out").SendEvent("IN");
         PlayerData.instance.disablePause = false;
         EventRegister.SendEvent("INVENTORY CLOSED");
         ScreenPlane.GetComponent<DisplayFrozenCamera>().Unfreeze();

@@ -9,14 +9,14 @@ namespace PantheonOfPharloom;
 
 public class NailBindings : IBindings
 {
-    private float cw;
+    private float _multiplier;
 
     public NailBindings(float multiplier)
     {
-        cw = multiplier;
+        _multiplier = multiplier;
     }
 
-    public float Multiplier => cw;
+    public float Multiplier => _multiplier;
 
     public bool Active { get; private set; }
 

@@ -58,11 +58,11 @@ namespace PantheonOfPharloom
             /// Holds the list built in Prefix so Postfix can return it. It is static and reset on
             /// every call, so the Prefix/Postfix pair assumes calls don't interleave.
             /// </summary>
-            private static List<EnemyJournalRecord> __result;
+            private static List<EnemyJournalRecord> _replacement;
 
             private static bool Prefix(JournalItemManager __instance)
             {
-                __result = null;
+                _replacement = null;
 
                 if (__instance.gameObject.name == "Bosses")
                 {
@@ -82,7 +82,7 @@ namespace PantheonOfPharloom
                         records.Add(e);
                     }
 
-                    __result = records;
+                    _replacement = records;
                     return false; // skip original
                 }
 
@@ -91,28 +91,28 @@ namespace PantheonOfPharloom
 
             /// <summary>
             /// Returning a value from a Harmony postfix replaces the method's result. When Prefix
-            /// left __result null, the original's result passes through unchanged.
+            /// left _replacement null, the original's result passes through unchanged.
             /// </summary>
             private static List<EnemyJournalRecord> Postfix(List<EnemyJournalRecord> __result, JournalItemManager __instance)
             {
-                return Patch_GetItems.__result ?? __result;
+                return _replacement ?? __result;
             }
         }
 
         [HarmonyPatch(typeof(InventoryItemCollectableManager), nameof(InventoryItemCollectableManager.GetItems))]
         internal static class PatchInventory_GetItems
         {
-            private static List<CollectableItem> __result;
+            private static List<CollectableItem> _replacement;
 
             private static bool Prefix(InventoryItemCollectableManager __instance)
             {
-                __result = null;
+                _replacement = null;
 
                 // The "BossRush" page is a cloned inventory list. Returning an empty list keeps
                 // the game's collectables out of it.
                 if (__instance.gameObject.name == "BossRush")
                 {
-                    __result = new();
+                    _replacement = new();
                     return false; // skip original
                 }
 
@@ -121,7 +121,7 @@ namespace PantheonOfPharloom
 
             private static List<CollectableItem> Postfix(List<CollectableItem> __result, InventoryItemCollectableManager __instance)
             {
-                return PatchInventory_GetItems.__result ?? __result;
+                return _replacement ?? __result;
             }
         }
 
@@ -146,7 +146,7 @@ namespace PantheonOfPharloom
                 if (__instance.gameObject.name == "Bosses")
                 {
                     PopLogger.Log(selectable);
-                    ((Component)__instance).gameObject.GetComponent<BossesUIController>().BossItemSelected?.Invoke(selectable);
+                    __instance.gameObject.GetComponent<BossesUIController>().BossItemSelected?.Invoke(selectable);
                 }
                 return true;
             }
@@ -283,13 +283,13 @@ namespace PantheonOfPharloom
 
             var container = GameObject.Find("_GameCameras/HudCamera/In-game/Inventory");
             var journal = GameObject.Find("_GameCameras/HudCamera/In-game/Inventory/Journal");
-            var journal_items = GameObject.Find("_GameCameras/HudCamera/In-game/Inventory/Inv");
+            var inv_items = GameObject.Find("_GameCameras/HudCamera/In-game/Inventory/Inv");
             var border = GameObject.Find("_GameCameras/HudCamera/In-game/Inventory/Border");
             var template = GameObject.Find("_GameCameras/HudCamera/In-game/Inventory/Quests/Quest List/Main Quests Layout/Template Main Quest Item");
 
-            GameObject boss_rush_inv = Instantiate(border, container.transform);
+            GameObject new_border = Instantiate(border, container.transform);
             GameObject bosses_inv = Instantiate(journal, container.transform);
-            GameObject right_list = Instantiate(journal_items, container.transform);
+            GameObject boss_rush_inv = Instantiate(inv_items, container.transform);
 
             var notes = bosses_inv.transform.Find("Notes Desc");
             // The template is instantiated again here, so the group placed under the Bosses page
@@ -315,22 +315,22 @@ namespace PantheonOfPharloom
             Destroy(notes.gameObject);
             bosses_inv.transform.Find("Text Completion").gameObject.SetActive(false);
             // destroy displayed right
-            Destroy(boss_rush_inv.transform.Find("PaneListDisplay").gameObject);
+            Destroy(new_border.transform.Find("PaneListDisplay").gameObject);
 
             // button panel for bosses movements
 
-            var rosaryActButtons = Instantiate(CreateVerticalButtonGroup("Act Buttons"), right_list.transform.position + new Vector3(4, -2.5f), Quaternion.identity, right_list.transform);
+            var actButtons = Instantiate(CreateVerticalButtonGroup("Act Buttons"), boss_rush_inv.transform.position + new Vector3(4, -2.5f), Quaternion.identity, boss_rush_inv.transform);
 
             // The last argument names a quest whose type icon is borrowed. QuestManager must know
             // that name and return a BasicQuestBase, or the cast throws.
-            var r_act1 = CreateButtonFromQuest(template, "Act 1", "NO.I", "Judge", rosaryActButtons.transform, Colors.Pharloom, "Grand Gate Bellshrines");
-            var r_act2 = CreateButtonFromQuest(template, "Act 2", "NO.II", "Sinner", rosaryActButtons.transform, Colors.Citadel, "Citadel Investigate");
-            var r_act3 = CreateButtonFromQuest(template, "Act 3", "NO.III", "Void", rosaryActButtons.transform, Colors.Abyss, "Black Thread Pt6 Flower");
-            var r_final = CreateButtonFromQuest(template, "Pharloom", "FINAL", "Silk & Song", rosaryActButtons.transform, Colors.Final, "Save the Fleas");
+            var r_act1 = CreateButtonFromQuest(template, "Act 1", "NO.I", "Judge", actButtons.transform, Colors.Pharloom, "Grand Gate Bellshrines");
+            var r_act2 = CreateButtonFromQuest(template, "Act 2", "NO.II", "Sinner", actButtons.transform, Colors.Citadel, "Citadel Investigate");
+            var r_act3 = CreateButtonFromQuest(template, "Act 3", "NO.III", "Void", actButtons.transform, Colors.Abyss, "Black Thread Pt6 Flower");
+            var r_final = CreateButtonFromQuest(template, "Pharloom", "FINAL", "Silk & Song", actButtons.transform, Colors.Final, "Save the Fleas");
 
             // spool and flea
-            var spoolActButton = right_list.transform.Find("Inv_Items/Needle Shift/Spool Group").gameObject.GetComponent<InventoryItemParent>();
-            var fleaActButton = right_list.transform.Find("Inv_Items/Needle Shift/Spool Pieces").gameObject.GetComponent<InventoryItemSpoolPieces>();
+            var spoolGroup = boss_rush_inv.transform.Find("Inv_Items/Needle Shift/Spool Group").gameObject.GetComponent<InventoryItemParent>();
+            var spoolPieces = boss_rush_inv.transform.Find("Inv_Items/Needle Shift/Spool Pieces").gameObject.GetComponent<InventoryItemSpoolPieces>();
             // act 1
             var P_act1 = r_act1.AddComponent<PantheonSelectable>();
             P_act1.displayName = "Symphony of the Judge";
@@ -353,10 +353,10 @@ namespace PantheonOfPharloom
             P_final.cursorGlow = Colors.Final;
 
             // you can move around act 1,2,3 and final
-            P_act1.Selectables = new InventoryItemSelectable[] { null, P_act2, fleaActButton, null };
-            P_act2.Selectables = new InventoryItemSelectable[] { P_act1, P_act3, fleaActButton, null };
-            P_act3.Selectables = new InventoryItemSelectable[] { P_act2, P_final, spoolActButton, null };
-            P_final.Selectables = new InventoryItemSelectable[] { P_act3, null, spoolActButton, null };
+            P_act1.Selectables = new InventoryItemSelectable[] { null, P_act2, spoolPieces, null };
+            P_act2.Selectables = new InventoryItemSelectable[] { P_act1, P_act3, spoolPieces, null };
+            P_act3.Selectables = new InventoryItemSelectable[] { P_act2, P_final, spoolGroup, null };
+            P_final.Selectables = new InventoryItemSelectable[] { P_act3, null, spoolGroup, null };
 
             // All fallback slots share one empty list instance. Adding to it would change every
             // direction of every act button at once.
@@ -387,43 +387,43 @@ namespace PantheonOfPharloom
 
             // connections below
 
-            spoolActButton.Selectables[3] = P_act1; // connect spool with first act
-            fleaActButton.Selectables[3] = P_act1; // connect flea with first act
-            right_list.GetComponent<InventoryItemCollectableManager>().rightMostSelectables[0] = P_final; // connect inventory item with last act
+            spoolGroup.Selectables[3] = P_act1; // connect spool with first act
+            spoolPieces.Selectables[3] = P_act1; // connect spool pieces with first act
+            boss_rush_inv.GetComponent<InventoryItemCollectableManager>().rightMostSelectables[0] = P_final; // connect inventory item with last act
 
             // in the destroyed textbox menu we want to add our won message
 
-            var memory_use = right_list.transform.Find("Memory Use Msg").gameObject;
-            CloneMemoryUseMsg(memory_use, right_list);
+            var memory_use = boss_rush_inv.transform.Find("Memory Use Msg").gameObject;
+            CloneMemoryUseMsg(memory_use, boss_rush_inv);
             CloneMemoryUseMsg(memory_use, bosses_inv);
 
             AudioUtil.InitializeClips();
             SpriteUtil.InitializeSprites();
 
-            right_list.AddComponent<BossRushUIController>();
-            right_list.AddComponent<DisableInventory>();
-            right_list.name = "BossRush"; // name the object
+            boss_rush_inv.AddComponent<BossRushUIController>();
+            boss_rush_inv.AddComponent<DisableInventory>();
+            boss_rush_inv.name = "BossRush"; // name the object
             bosses_inv.AddComponent<BossesUIController>();
             bosses_inv.AddComponent<DisableInventory>();
             bosses_inv.name = "Bosses";
 
             // for some odd problem we have to set all our game objects to false before adding the inventoryui for some reason
             var invui = container.AddComponent<InventoryUIController>();
-            // The pages must be inactive before the controller is used, as the source comment
+            // The pages must be inactive before the controller is used, as the comment above
             // notes. Moving these below RegisterEntry breaks that order.
             bosses_inv.SetActive(false);
-            right_list.SetActive(false);
+            boss_rush_inv.SetActive(false);
 
-            invui.Border = boss_rush_inv;
+            invui.Border = new_border;
             // create our activator for enableing/ disabling inventory
             container.AddComponent<Activator>();
 
-            invui.ScreenPlane = boss_rush_inv.transform.Find("Inventory ScreenPlane").gameObject;
+            invui.ScreenPlane = new_border.transform.Find("Inventory ScreenPlane").gameObject;
 
-            invui.RegisterEntry(InventoryType.BossRush, right_list, true);
+            invui.RegisterEntry(InventoryType.BossRush, boss_rush_inv, true);
 
             invui.RegisterEntry(InventoryType.Bosses, bosses_inv, false);
-            PopLogger.Log($"done new {container}, {journal}, {bosses_inv}, {boss_rush_inv}, {invui.ScreenPlane}, {buttonStorage}");
+            PopLogger.Log($"done new {container}, {journal}, {bosses_inv}, {new_border}, {invui.ScreenPlane}, {buttonStorage}");
             Activator.OnActivate = _ =>
             {
                 container.GetComponent<InventoryUIController>().EnableUI();
@@ -467,13 +467,13 @@ namespace PantheonOfPharloom
 
         private void CloneMemoryUseMsg(GameObject memory_use, GameObject parent)
         {
-            var new_memory_clone = Instantiate(memory_use, parent.transform);
-            var e = new_memory_clone.transform.Find("Text");
-            new_memory_clone.name = "Disabled Overlay";
+            var overlay = Instantiate(memory_use, parent.transform);
+            var text = overlay.transform.Find("Text");
+            overlay.name = "Disabled Overlay";
             // The localisation component is removed first. Otherwise it would write its own text
             // back over the English message.
-            Destroy(e.GetComponent<SetTextMeshProGameText>());
-            e.GetComponent<TextMeshPro>().text = "Cannot use this menu when boss rush is active.";
+            Destroy(text.GetComponent<SetTextMeshProGameText>());
+            text.GetComponent<TextMeshPro>().text = "Cannot use this menu when boss rush is active.";
         }
 
         /// <summary>
@@ -482,15 +482,15 @@ namespace PantheonOfPharloom
         /// </summary>
         public static void PatchInventoryProxy(InventoryUIController controller, PlayMakerFSM fsm)
         {
-            var state = FsmUtil.GetState(fsm, "Move Pane L");
-            PopLogger.Log(state.Actions.Length);
-            FsmUtil.InsertAction(state, 0, new InventoryToggleAction(controller, InventoryToggleAction.MoveDirection.Left));
-            PopLogger.Log(state.Actions.Length);
+            var moveLeft = FsmUtil.GetState(fsm, "Move Pane L");
+            PopLogger.Log(moveLeft.Actions.Length);
+            FsmUtil.InsertAction(moveLeft, 0, new InventoryToggleAction(controller, InventoryToggleAction.MoveDirection.Left));
+            PopLogger.Log(moveLeft.Actions.Length);
 
-            var stateR = FsmUtil.GetState(fsm, "Move Pane R");
-            PopLogger.Log(stateR.Actions.Length);
-            FsmUtil.InsertAction(stateR, 0, new InventoryToggleAction(controller, InventoryToggleAction.MoveDirection.Right));
-            PopLogger.Log(stateR.Actions.Length);
+            var moveRight = FsmUtil.GetState(fsm, "Move Pane R");
+            PopLogger.Log(moveRight.Actions.Length);
+            FsmUtil.InsertAction(moveRight, 0, new InventoryToggleAction(controller, InventoryToggleAction.MoveDirection.Right));
+            PopLogger.Log(moveRight.Actions.Length);
             PopLogger.Log("Patched Inventory Proxy");
         }
     }
@@ -499,7 +499,7 @@ namespace PantheonOfPharloom
     /// The "(Void)" suffix appears only in the shown name. The stored displayName is left
     /// unchanged.
     /// </summary>
-    public class PantheonSelectable : InventorySeletableWithName
+    public class PantheonSelectable : InventorySelectableWithName
     {
         public bool IsVoid { get; private set; }
         public override string DisplayName
@@ -524,8 +524,8 @@ namespace PantheonOfPharloom
     {
         void Start()
         {
-            var gameObject_ = GameObjectUtil.FindGameObjectFromScene("Mapper Spar NPC");
-            var dialogue = gameObject_ != null ? FSMUtility.LocateMyFSM(gameObject_, "Dialogue") : null;
+            var mapperNpc = GameObjectUtil.FindGameObjectFromScene("Mapper Spar NPC");
+            var dialogue = mapperNpc != null ? FSMUtility.LocateMyFSM(mapperNpc, "Dialogue") : null;
             if (dialogue == null)
             {
                 PopLogger.LogError("couldnt find dialouge fsm for shakra");

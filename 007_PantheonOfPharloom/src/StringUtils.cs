@@ -8,7 +8,7 @@ public static class StringUtils
     /// <summary>
     /// Paths with no object are skipped. Nothing is searched until the result is enumerated.
     /// </summary>
-    public static IEnumerable<T> GetComponenFromPaths<T>(this IEnumerable<string> paths)
+    public static IEnumerable<T> GetComponentFromPaths<T>(this IEnumerable<string> paths)
     {
         foreach (var path in paths)
         {

@@ -37,12 +37,6 @@ public static class CacheUtils{
     /// Call this to cache the value of a player data bool before you change it so that it can be restored by calling Pop
     /// </summary>
     public static void CachePlayerDataBools(params string[] bools){
-        Dictionary<string, bool> collected = new Dictionary<string, bool>();
-
-        foreach(string val in bools){
-            collected[val] = PlayerData.instance.GetBool(val);
-        }
-
         // Pushes one snapshot per call. Each Restore pops the latest snapshot, so nested cache and
         // restore pairs unwind in order.
         BoolStack.Push(bools.ToDictionary(x => x, x => PlayerData.instance.GetBool(x)));

@@ -5,7 +5,7 @@ namespace PantheonOfPharloom;
 /// <summary>
 /// An inventory selectable that carries its own name, description and cursor colour.
 /// </summary>
-public class InventorySeletableWithName : InventoryItemSelectableDirectional
+public class InventorySelectableWithName : InventoryItemSelectableDirectional
 {
     public string displayName;
     public string description;
